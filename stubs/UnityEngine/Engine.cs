@@ -27,6 +27,12 @@ namespace UnityEngine
         /// <summary>Runs an action at the start of the next frame, as an SDK delivers its callbacks.</summary>
         public static void Post(Action action) { lock (posted) posted.Add(action); }
 
+        /// <summary>Sends a message to every active behaviour that has it, as an SDK's callbacks are sent.</summary>
+        public static void Broadcast(string message, params object[] args)
+        {
+            foreach (Behaviour b in Live()) if (b.isActiveAndEnabled) Send(b, message, args);
+        }
+
         /// <summary>Builds objects as a scene file does: fields are set before Awake and OnEnable.</summary>
         public static void Build(Action builder)
         {
