@@ -21,7 +21,7 @@ public static class Program
     {
         Scenes.RegisterAll();
         SceneManager.LoadScene(args.Length > 0 ? args[0] : Scenes.First);
-        Engine.Frame();
+        Engine.Run(0.1f);
         string line;
         while (!Application.quitRequested && (line = Console.ReadLine()) != null)
         {

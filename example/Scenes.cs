@@ -9,12 +9,27 @@ using static SceneFile;
 /// </summary>
 public static partial class Scenes
 {
-    public static string First = "Home";
+    public static string First = "Initializer";
 
     public static void RegisterAll()
     {
+        SceneManager.Register("Initializer", Initializer);
         SceneManager.Register("Home", Home);
     }
+
+    /// <summary>The first scene: the objects kept across scenes and the starter.</summary>
+    static void Initializer()
+    {
+        GameObject persistent = Make("MultiplayerParams");
+        Add<MultiplayerParams>(persistent);
+        Add<DataBaseManager>(persistent);
+        InitializerBackend();
+        Add<GameInitializer>(Make("Initializer"));
+    }
+
+    static partial void InitializerBackend();
+    static partial void HomeBackend(GameObject canvas);
+    static partial void HomeScreens(GameObject canvas);
 
     static void Home()
     {
@@ -23,5 +38,8 @@ public static partial class Scenes
         Add<Canvas>(canvas);
         ((RectTransform)canvas.transform).sizeDelta = new Vector2(1080, 1920);
         HomeHelpers(canvas);
+        HomeCore(canvas);
+        HomeBackend(canvas);
+        HomeScreens(canvas);
     }
 }

@@ -23,6 +23,13 @@ public abstract class GameTest : IDisposable
         Engine.Frame();
     }
 
+    /// <summary>Starts the game as the example does: the first scene, then Home.</summary>
+    protected static void StartGame()
+    {
+        Load(Scenes.First);
+        Engine.Run(0.1f);
+    }
+
     protected static T Find<T>(string name) { return SceneFile.Named(name).GetComponent<T>(); }
 
     public virtual void Dispose() { Engine.Reset(); }

@@ -114,6 +114,15 @@ namespace UnityEngine
             return list.ToArray();
         }
 
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+        {
+            List<T> list = new List<T>();
+            if (!includeInactive && !activeInHierarchy) return list.ToArray();
+            list.AddRange(GetComponents<T>());
+            foreach (Transform child in transform.children) list.AddRange(child.gameObject.GetComponentsInChildren<T>(includeInactive));
+            return list.ToArray();
+        }
+
         public T GetComponentInChildren<T>()
         {
             T own = GetComponent<T>();
