@@ -15,6 +15,7 @@ public static partial class Scenes
     {
         SceneManager.Register("Initializer", Initializer);
         SceneManager.Register("Home", Home);
+        SceneManager.Register("MultiPlayerScene", () => MultiPlayerScene());
     }
 
     /// <summary>The first scene: the objects kept across scenes and the starter.</summary>
@@ -24,10 +25,13 @@ public static partial class Scenes
         Add<MultiplayerParams>(persistent);
         Add<DataBaseManager>(persistent);
         InitializerBackend();
+        InitializerScreens();
         Add<GameInitializer>(Make("Initializer"));
     }
 
     static partial void InitializerBackend();
+    static partial void InitializerScreens();
+    static partial void MultiPlayerScene();
     static partial void HomeBackend(GameObject canvas);
     static partial void HomeScreens(GameObject canvas);
 
