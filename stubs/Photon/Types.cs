@@ -6,13 +6,9 @@ using UnityEngine;
 
 namespace Photon
 {
-    public class MonoBehaviour : UnityEngine.MonoBehaviour
+    public class PunBehaviour : UnityEngine.MonoBehaviour
     {
         public PhotonView photonView { get { return GetComponent<PhotonView>(); } }
-    }
-
-    public class PunBehaviour : Photon.MonoBehaviour
-    {
         public virtual void OnConnectedToMaster() { }
         public virtual void OnJoinedLobby() { }
         public virtual void OnFailedToConnectToPhoton(DisconnectCause cause) { }
@@ -111,7 +107,7 @@ public class FriendInfo
     public bool IsInRoom { get { return IsOnline && !string.IsNullOrEmpty(Room); } }
 }
 
-public class PhotonView : Photon.MonoBehaviour
+public class PhotonView : UnityEngine.MonoBehaviour
 {
     /// <summary>Set by the scene: the same object has the same id on every client.</summary>
     public int viewID;
