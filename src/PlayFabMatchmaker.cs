@@ -259,7 +259,7 @@ public class PlayFabMatchmaker
     /// </summary>
     internal void ComputeEloMatch(bool _hasWon)
     {
-        if (match_type == MATCHTYPES.RANK)
+        if (match_type == MATCHTYPES.RANKED)
         {
             float userChance = Mathf.Pow(10, (current_elo / 200));
             float opponentChance = Mathf.Pow(10, (opponentElo / 200));
@@ -314,7 +314,7 @@ public class PlayFabMatchmaker
 
     internal void JoinRoomFailed()
     {
-        if (match_type == MATCHTYPES.RANK)
+        if (match_type == MATCHTYPES.RANKED)
         {
             // Removes the candidate that failed, which is always index 0 after sorting, and then
             // tries the next one.

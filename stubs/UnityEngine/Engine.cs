@@ -328,13 +328,24 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
+    /// <summary>
+    /// Listeners set by the scene file stay through RemoveAllListeners, as in Unity; those added
+    /// by code do not.
+    /// </summary>
     public class UnityEvent
     {
+        readonly List<UnityAction> persistent = new List<UnityAction>();
         readonly List<UnityAction> listeners = new List<UnityAction>();
+        public void AddPersistentListener(UnityAction call) { persistent.Add(call); }
         public void AddListener(UnityAction call) { listeners.Add(call); }
         public void RemoveListener(UnityAction call) { listeners.Remove(call); }
         public void RemoveAllListeners() { listeners.Clear(); }
-        public void Invoke() { foreach (UnityAction a in listeners.ToArray()) a(); }
+
+        public void Invoke()
+        {
+            foreach (UnityAction a in persistent.ToArray()) a();
+            foreach (UnityAction a in listeners.ToArray()) a();
+        }
     }
 }
 
