@@ -18,7 +18,7 @@ public class HelperTests : GameTest
     [Fact]
     public void J2_HeldZoomableButtonGrowsAndShrinksOnRelease()
     {
-        Load("Home");
+        StartGame();
         GameObject button = SceneFile.Make("Zoom", SceneFile.Named("Canvas"), true, "UIZoomable");
         SceneFile.Add<Button>(button);
         Engine.Click("Zoom");
@@ -30,7 +30,7 @@ public class HelperTests : GameTest
     [Fact]
     public void J3_PagesSpanOneCanvasWidthEachAndLayoutComesBack()
     {
-        Load("Home");
+        StartGame();
         RectTransform pages = Find<RectTransform>("Pages");
         Assert.Equal(3 * 1080f, pages.sizeDelta.x);
         Assert.False(pages.GetComponent<HorizontalLayoutGroup>().enabled);
@@ -41,7 +41,7 @@ public class HelperTests : GameTest
     [Fact]
     public void J4_NewChildBecomesFirst()
     {
-        Load("Home");
+        StartGame();
         SceneFile.Make("Goal", SceneFile.Named("News"));
         Engine.Frame();
         Assert.Equal("Goal", Find<Transform>("News").GetChild(0).name);
@@ -50,7 +50,7 @@ public class HelperTests : GameTest
     [Fact]
     public void J5_SoundsAndFlyingCoin()
     {
-        Load("Home");
+        StartGame();
         SFX sfx = Find<SFX>("SFX");
         sfx.PlaySound((int)SFX.SFXHOMESOUND.COINS);
         AudioSource source = sfx.GetComponent<AudioSource>();
@@ -67,7 +67,7 @@ public class HelperTests : GameTest
     [Fact]
     public void J6_NotificationShowsText()
     {
-        Load("Home");
+        StartGame();
         Notification.Instance.ShowNotification("Goal!");
         Assert.True(SceneFile.Named("NotificationPopup").activeSelf);
         Assert.Equal("Goal!", Find<Text>("NotificationText").text);
@@ -77,7 +77,7 @@ public class HelperTests : GameTest
     [Fact]
     public void J7_ShirtGetsDigitTextures()
     {
-        Load("Home");
+        StartGame();
         Material shirt = Find<Renderer>("futbolista").materials[1];
         Assert.Equal("DORSALES/0", shirt.GetTexture("_Detail").name);
         Assert.Equal(8, shirt.GetTexture("_Detail").width);
