@@ -63,7 +63,7 @@ public static partial class Scenes
             "clips", new[] { new AudioClip("Kick0"), new AudioClip("Kick1") }));
 
         foreach (Area area in new[] { Area.LeftPost, Area.RightPost, Area.LeftCrossBar, Area.RightCrossBar })
-            Add<Pole>(Make(area.ToString(), keeper), "_myPole", area, "mp", mp).transform.position = areaPoints[area];
+            Add<Pole>(Make(area.ToString(), gd.gameObject), "_myPole", area, "mp", mp).transform.position = areaPoints[area];
 
         Material ads = new Material("Ads");
         GameObject billboard = Make("Billboard");
@@ -72,7 +72,12 @@ public static partial class Scenes
 
         Program.Actions["shoot"] = rest => { MatchRoom(); kit.GetComponent<KitShot>().Fly(rest.Split(' ')); };
         Program.Actions["save"] = rest => kit.GetComponent<KitShot>().Save(hand.transform.position);
-        Program.Actions["post"] = rest => Engine.Collide(Named(rest), ball, Named(rest).transform.position);
+        Program.Actions["post"] = rest =>
+        {
+            GameObject pole = Named(rest);
+            if (pole == null || pole.GetComponent<Pole>() == null) Console.WriteLine("no post " + rest);
+            else Engine.Collide(pole, ball, pole.transform.position);
+        };
         Program.Actions["reset"] = rest => { ball.transform.position = spot.transform.position; CameraManager.EventReset?.Invoke(); };
         Program.Actions["opponent"] = OpponentShot;
     }

@@ -37,12 +37,17 @@ public class MultiplayerLevelManager : Photon.PunBehaviour
     }
 
     /// <summary>
-    /// The local shot has stopped: its path, time, keeper save and move go to the opponent.
+    /// The local shot has stopped: its path, time, keeper save and move go to the opponent. A shot
+    /// off the woodwork moves nothing.
     /// </summary>
     public void TurnEndedBallStopped(bool gkSave, float time, int move)
     {
         List<Vector3> path;
         replayBall.RetrieveLocalPath(out path);
+        if (offPost)
+        {
+            move = 0;
+        }
         Debug.Log("Turn ended" + (offPost ? " off the post" : "") + ": sent " + path.Count + " points, "
                   + time.ToString("0.00") + " s, keeper save " + gkSave + ", move " + move);
         offPost = false;

@@ -31,15 +31,6 @@ public class MatchTests : GameTest
             .ToList();
     }
 
-    static string Logged(Action act)
-    {
-        TextWriter console = Console.Out;
-        StringWriter log = new StringWriter();
-        Console.SetOut(log);
-        try { act(); } finally { Console.SetOut(console); }
-        return log.ToString();
-    }
-
     [Fact]
     public void J8_BillboardOffsetRampsXThenYAndStepsUp()
     {
@@ -113,13 +104,16 @@ public class MatchTests : GameTest
     [Fact]
     public void J29_BallOnThePostIsNoGoalHitsThePoleAndSounds()
     {
+        Program.Do("shoot CornerRight goal");
+        Engine.Run(0.5f);
         GoalKeeper.share._isTouchedTheBall = 1;
-        string log = Logged(() => Program.Do("post RightCrossBar"));
-        Assert.Contains("Off the post: no goal", log);
+        Program.Do("post RightCrossBar");
         Assert.Equal(Area.RightCrossBar, GoalDetermine.share.lastPole);
         Assert.Equal(new Vector3(1.8f, 2.44f, 20f), GoalDetermine.share.lastPolePoint);
         Assert.Equal(SOUND_NAME.Ball_Hit_Bar, SoundManager.share.lastSound);
         Assert.Equal(0, GoalKeeper.share._isTouchedTheBall);
+        Engine.Run(1f);
+        Assert.Equal(0, Assert.Single(Sent())[3]);
     }
 
     [Fact]
