@@ -3,8 +3,8 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 
 /// <summary>
-/// The first scene's starter: reads the local save and loads the home screen. It stays across
-/// scenes so other screens can find it by name.
+/// The first scene's starter: reads the local save, logs the device in and loads the home screen.
+/// It stays across scenes so other screens can find it by name.
 /// </summary>
 public class GameInitializer : MonoBehaviour
 {
@@ -16,6 +16,7 @@ public class GameInitializer : MonoBehaviour
     void Start()
     {
         DataSaveManager.LoadData();
+        PlayFabHandler.Instance.PlayFabLogin();
         StartCoroutine(LoadHome());
     }
 

@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Reflection;
+using Facebook.Unity;
+using PlayFab;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -12,9 +15,27 @@ public abstract class GameTest : IDisposable
     protected GameTest()
     {
         Engine.Reset();
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "football-tests", Guid.NewGuid().ToString("N"));
+        string dir = Path.Combine(Path.GetTempPath(), "football-tests", Guid.NewGuid().ToString("N"));
+        Application.persistentDataPath = dir;
+        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        Backend.Path = Path.Combine(dir, "backend.json");
+        PhotonServer.Path = Path.Combine(dir, "photon.json");
+        PlayFabClientAPI.ForgetAllCredentials();
+        PlayFabSettings.TitleId = Scenes.TitleId;
+        FB.LogOut();
+        FB.User = "";
+        ResetStatics();
         PlayerPrefs.Reload();
         Scenes.RegisterAll();
+    }
+
+    /// <summary>The game's static state as a new process has it.</summary>
+    static void ResetStatics()
+    {
+        foreach (Type type in typeof(PlayFabHandler).Assembly.GetTypes())
+            foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                if (!f.IsInitOnly && !f.IsLiteral && !type.ContainsGenericParameters)
+                    f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
     }
 
     protected static void Load(string scene)

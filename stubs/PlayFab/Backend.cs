@@ -299,13 +299,13 @@ namespace PlayFab
         }
 
         /// <summary>With facebook, the accounts linked to the caller's Facebook friends.</summary>
-        internal static List<FriendInfo> GetFriends(string playFabId, bool facebook, PlayerProfileViewConstraints show)
+        internal static List<ClientModels.FriendInfo> GetFriends(string playFabId, bool facebook, PlayerProfileViewConstraints show)
         {
             return Run(false, t =>
             {
                 Account me = Get(t, playFabId);
                 return t.Accounts.Values.Where(a => facebook && a != me && a.FacebookId != null && me.FacebookFriends.Contains(a.FacebookId))
-                    .Select(a => new FriendInfo { FriendPlayFabId = a.Id, TitleDisplayName = a.DisplayName, Profile = Profile(a, show) }).ToList();
+                    .Select(a => new ClientModels.FriendInfo { FriendPlayFabId = a.Id, TitleDisplayName = a.DisplayName, Profile = Profile(a, show) }).ToList();
             });
         }
 
@@ -332,6 +332,7 @@ namespace PlayFab
         /// <summary>
         /// The registerGame cloud function: a parameter whose value is its own name is a tag whose value
         /// is the next parameter's; the mode is FriendGame with an ExpectedFriend tag, else LobbyId.
+        /// The registering player is the lobby's first player.
         /// </summary>
         public static string RegisterGame(string playFabId, object parameters)
         {
@@ -351,6 +352,7 @@ namespace PlayFab
                     IPAddress = (string)p["IPAddress"], Port = (string)p["Port"], State = GameInstanceState.Open,
                     Registered = DateTime.UtcNow, Heartbeat = DateTime.UtcNow
                 };
+                l.Players.Add(playFabId);
                 t.Lobbies[l.Id] = l;
                 return l.Id;
             });
