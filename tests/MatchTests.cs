@@ -12,14 +12,7 @@ public class MatchTests : GameTest
 {
     public MatchTests()
     {
-        PhotonServer.Path = Path.Combine(Path.GetTempPath(), "football-tests", Guid.NewGuid().ToString("N") + ".json");
         Load("MultiPlayerScene");
-    }
-
-    public override void Dispose()
-    {
-        base.Dispose();
-        PhotonServer.Path = null;
     }
 
     /// <summary>What the opponent got through the room, oldest first: path, time, keeper save, move.</summary>
