@@ -298,8 +298,8 @@ public class BackendTests : GameTest
         Assert.Empty(Games());
     }
 
-    [Fact]
-    public void J20_J21_FriendsAreListedAndAChallengeIsShownAndJoined()
+    /// <summary>This device's player and Ben are Facebook friends with accounts; the game starts.</summary>
+    static string StartWithFriendBen()
     {
         FB.User = "fb-ana:Ana:fb-ben";
         string ben = Backend.LoginDevice("device-2");
@@ -307,11 +307,23 @@ public class BackendTests : GameTest
         Backend.SetDisplayName(ben, "Ben");
         Backend.LinkFacebook(Backend.LoginDevice("device-1"), "fb-ana", "fb-ben");
         StartGame();
+        return ben;
+    }
+
+    static string BenChallenges(string ben)
+    {
+        return Backend.RegisterGame(ben, new { Region = Region.EUWest, IPAddress = "127.0.0.1", Port = "5055", ExpectedFriend = "ExpectedFriend", id = PlayFabHandler.Instance.GetUserId(), Mode = "Mode", modeID = 1 });
+    }
+
+    [Fact]
+    public void J20_J21_FriendsAreListedAndAChallengeIsShownAndJoined()
+    {
+        string ben = StartWithFriendBen();
         Engine.Run(0.1f);
         Assert.Equal("Ben", Find<Text>("FriendName0").text);
         Assert.False(SceneFile.Named("FriendRow1").activeSelf);
 
-        string lobby = Backend.RegisterGame(ben, new { Region = Region.EUWest, IPAddress = "127.0.0.1", Port = "5055", ExpectedFriend = "ExpectedFriend", id = PlayFabHandler.Instance.GetUserId(), Mode = "Mode", modeID = 1 });
+        string lobby = BenChallenges(ben);
         PhotonServer.CreateRoom(lobby, ben);
         PhotonNetwork.ConnectUsingSettings("1.0");
         Engine.Run(5.5f);
@@ -328,12 +340,7 @@ public class BackendTests : GameTest
     [Fact]
     public void FailedFriendJoinClearsTheChallenge()
     {
-        FB.User = "fb-ana:Ana:fb-ben";
-        string ben = Backend.LoginDevice("device-2");
-        Backend.LinkFacebook(ben, "fb-ben", "fb-ana");
-        Backend.LinkFacebook(Backend.LoginDevice("device-1"), "fb-ana", "fb-ben");
-        StartGame();
-        Backend.RegisterGame(ben, new { Region = Region.EUWest, IPAddress = "127.0.0.1", Port = "5055", ExpectedFriend = "ExpectedFriend", id = PlayFabHandler.Instance.GetUserId(), Mode = "Mode", modeID = 1 });
+        BenChallenges(StartWithFriendBen());
         Engine.Run(5.5f);
         Program.Do("click AcceptChallenge");
         Engine.Run(0.5f);
