@@ -81,10 +81,6 @@ public class MultiplayerLevelManager : Photon.PunBehaviour
     {
         Debug.Log("The opponent shoots: " + path.Length + " points, " + time.ToString("0.00") + " s, keeper save "
                   + gkSave + ", move " + move);
-        if (path.Length < 2)
-        {
-            return;
-        }
         foreach (Vector3 point in path)
         {
             replayBall.ReceivePathPoint(point);
