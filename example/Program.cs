@@ -120,7 +120,7 @@ public static class Program
         if (image != null && image.sprite != null) sb.Append(" sprite=").Append(image.sprite.name);
         if (image != null && image.fillAmount < 1) sb.Append(" fill=").Append(image.fillAmount.ToString("0.00", CultureInfo.InvariantCulture));
         RawImage raw = go.GetComponent<RawImage>();
-        if (raw != null && raw.texture != null) sb.Append(" texture=").Append(raw.texture);
+        if (raw != null && raw.texture != null) sb.Append(" texture=").Append(raw.texture.ToString());
         if (go.transform.localScale != Vector3.one) sb.Append(" scale=").Append(go.transform.localScale);
         sb.Append('\n');
         foreach (Transform child in go.transform) Show(child.gameObject, depth + 1, sb);

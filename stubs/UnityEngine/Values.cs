@@ -162,6 +162,7 @@ namespace UnityEngine
         public string error { get { return request.IsFaulted ? request.Exception.InnerException.Message : null; } }
         public byte[] bytes { get { return request.IsCompletedSuccessfully ? request.Result : new byte[0]; } }
         public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
-        public Texture2D texture { get { return Texture.FromPng(url, bytes); } }
+        /// <summary>As Unity does, bytes that are no image give an 8x8 question-mark texture.</summary>
+        public Texture2D texture { get { return Texture.FromPng(url, bytes) ?? new Texture2D(8, 8) { name = "?" }; } }
     }
 }
