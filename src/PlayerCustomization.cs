@@ -656,7 +656,6 @@ public class PlayerCustomization : MonoBehaviour {
 		if (MultiplayerParams.Instance.GetCoins() >= totalPrice)
 		{
 			MultiplayerParams.Instance.ModifyUserCoins(-totalPrice);
-			DataSaveManager.SaveData();
 
 			Gear schoolsToEquip;
 			if (selectedGear != currentGear)
@@ -693,7 +692,7 @@ public class PlayerCustomization : MonoBehaviour {
 			else
 				ballToEquip = null;
 
-			PlayerPrefs.Save();
+			DataSaveManager.SaveData();
 
 			playerEquipment.EquipNewGear(schoolsToEquip, bootsToEquip, ballToEquip);
 
