@@ -329,6 +329,7 @@ public class AnimatorControler : MonoBehaviour {
             AllWindows[3].SetActive(true);
             AllWindows[3].transform.GetChild(0).gameObject.SetActive(true);
             AllWindows[3].transform.GetChild(1).gameObject.SetActive(false);
+            CheckStatus();
             DataSaveManager.lastDay = currDay;
             if(DataSaveManager.daysToShowRate > 0)
             {

@@ -225,11 +225,9 @@ public class HomeScreensTests : GameTest
     {
         StartGame();
         Engine.Run(0.5f);
-        Click("CloseRoulette");
-        Engine.Run(0.5f);
-        Click("RouletteIcon");
         Back();
-        Assert.True(Shown("RouletteWindow"));
+        Assert.True(Shown("DailySpin"));
+        Assert.False(Shown("ExitWindow"));
         Click("CloseRoulette");
         Engine.Run(0.5f);
         Click("SettingsButton");
