@@ -26,7 +26,8 @@ public static partial class Scenes
         Add<DataBaseManager>(persistent);
         InitializerBackend();
         InitializerScreens();
-        Add<GameInitializer>(Make("Initializer"));
+        GameObject initializer = Make("Initializer");
+        Add<GameInitializer>(initializer, "accountConflictComparer", AccountConflict(initializer));
     }
 
     static partial void InitializerBackend();

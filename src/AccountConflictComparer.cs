@@ -172,9 +172,9 @@ public class AccountConflictComparer : MonoBehaviour
             DataSaveManager.BestPerLevel = new List<int>(levels.BestPerLevel);
             // Gear is indexed by category value, so unlockedGear must hold an entry for each
             // category in enum order.
-            DataSaveManager.uniformsUnlocked = new List<int>(gear.unlockedGear[(int)GearManager.Category.UNIFORM].unlockedGear);
-            DataSaveManager.bootsUnlocked = new List<int>(gear.unlockedGear[(int)GearManager.Category.BOOTS].unlockedGear);
-            DataSaveManager.ballsUnlocked = new List<int>(gear.unlockedGear[(int)GearManager.Category.BALL].unlockedGear);
+            DataSaveManager.uniformsUnlocked = new List<int>(gear.unlockedGear[(int)Gear.TYPE.UNIFORM].unlockedGear);
+            DataSaveManager.bootsUnlocked = new List<int>(gear.unlockedGear[(int)Gear.TYPE.BOOTS].unlockedGear);
+            DataSaveManager.ballsUnlocked = new List<int>(gear.unlockedGear[(int)Gear.TYPE.BALL].unlockedGear);
             DataSaveManager.SaveData();
         } else {
             // Local chosen: the current local state is pushed to the cloud instead.

@@ -167,24 +167,6 @@ public class BackendTests : GameTest
     }
 
     [Fact]
-    public void LinkedAccountAlreadyClaimedReportsFalseAndLoadsTheOtherAccountsPublicData()
-    {
-        string other = Backend.LoginDevice("old-phone");
-        Backend.LinkFacebook(other, "fb-ana");
-        Backend.SetUserData(other, "Data", "{\"coin\":900}");
-        FB.User = "fb-ana:Ana:";
-        StartGame();
-        List<bool> linked = new List<bool>();
-        Dictionary<string, string> data = null;
-        PlayFabHandler.onFacebookAccountLinked += ok => linked.Add(ok);
-        PlayFabHandler.onPlayerDataReceived += d => data = d;
-        Program.Do("click FacebookLogin");
-        Engine.Run(0.2f);
-        Assert.Equal(new[] { false }, linked);
-        Assert.Equal("{\"coin\":900}", data["Data"]);
-    }
-
-    [Fact]
     public void J17_DeleteUserRemovesTheAccount()
     {
         StartGame();

@@ -32,7 +32,9 @@ public class HomeScreensTests : GameTest
         {
             StartGame();
             RawImage image = Find<RawImage>("PromoImage");
-            for (int i = 0; i < 250 && (image.texture == null || SceneFile.Named("PromoLoading").activeSelf); i++)
+            FieldInfo link = typeof(CrossPromoScript).GetField("texts", BindingFlags.NonPublic | BindingFlags.Instance);
+            CrossPromoScript promo = Find<CrossPromoScript>("CrossPromo");
+            for (int i = 0; i < 250 && (image.texture == null || SceneFile.Named("PromoLoading").activeSelf || (string)link.GetValue(promo) == ""); i++)
             {
                 Thread.Sleep(20);
                 Engine.Frame();
