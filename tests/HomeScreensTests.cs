@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using Ads;
@@ -348,7 +349,9 @@ public class HomeScreensTests : GameTest
         {
             StartGame();
             RawImage image = Find<RawImage>("PromoImage");
-            for (int i = 0; i < 250 && SceneFile.Named("PromoLoading").activeSelf; i++)
+            FieldInfo link = typeof(CrossPromoScript).GetField("texts", BindingFlags.NonPublic | BindingFlags.Instance);
+            CrossPromoScript promo = Find<CrossPromoScript>("CrossPromo");
+            for (int i = 0; i < 250 && (image.texture == null || SceneFile.Named("PromoLoading").activeSelf || (string)link.GetValue(promo) == ""); i++)
             {
                 Thread.Sleep(20);
                 Engine.Frame();
