@@ -33,7 +33,6 @@ public static partial class Scenes
         GameObject facebook = Make("FacebookButtons", canvas);
         Button("FacebookLogin", facebook, () => FacebookManager.Instance.Login());
         Button("FacebookLogout", facebook, () => FacebookManager.Instance.Logout());
-        Button("SearchRanked", canvas, () => PlayFabHandler.Instance.GetCurrentGames("Ranked2Goals"));
         Button("DeleteAccount", canvas, () => PlayFabHandler.Instance.DeleteUser(PlayFabHandler.Instance.GetUserId()));
 
         GameObject list = Make("FriendListWindow", canvas, false);

@@ -75,7 +75,7 @@ public static partial class Scenes
         Button("CloseRemoveAds", removeAds, () => removeAds.SetActive(false));
 
         Add<AnimatorControler>(menuObject, "AllWindows", windows, "ButtonIcons", icons, "GameModeButton", icons[2].GetComponent<Button>(),
-            "LivsButton", Button("LivesButton", canvas, menu.RewardedVideo).gameObject, "FacebookButton", Button("FacebookButton", canvas, null, false).gameObject,
+            "LivsButton", Button("LivesButton", canvas, menu.RewardedVideo).gameObject, "FacebookButton", Button("FacebookButton", canvas, () => FacebookManager.Instance.Login(), false).gameObject,
             "GameModeButtonSprites", new[] { new Sprite("ToCampaign"), new Sprite("ToOnline"), new Sprite("Back") },
             "shop", windows[4], "ruletaWindow", windows[3], "customization", windows[2], "settingsWindow", settings, "exitWindow", exit,
             "RateWwindow", rate, "mpManager", mp, "panelRemoveAds", removeAds, "restorePurchase", restore, "_adFeedback", Make("LivesAdFeedback", canvas, false));

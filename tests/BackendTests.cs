@@ -25,6 +25,13 @@ public class BackendTests : GameTest
         return lobby;
     }
 
+    /// <summary>The player opens the online window and searches for a ranked game.</summary>
+    static void SearchRanked()
+    {
+        Program.Do("click GameModeButton");
+        Program.Do("click SearchButton");
+    }
+
     static List<GameInfo> Games()
     {
         List<GameInfo> games = null;
@@ -180,7 +187,7 @@ public class BackendTests : GameTest
     public void J18_RankedSearchWithNoGameRegistersConnectsAndHostsTheRoom()
     {
         StartGame();
-        Program.Do("click SearchRanked");
+        SearchRanked();
         Engine.Run(0.3f);
         GameInfo game = Games().Single();
         Assert.Equal(PlayFabHandler.Instance.GetUserId(), game.PlayerUserIds[0]);
@@ -194,7 +201,7 @@ public class BackendTests : GameTest
     {
         string lobby = OtherHostsRankedGame("device-2", "BRONZE");
         StartGame();
-        Program.Do("click SearchRanked");
+        SearchRanked();
         Engine.Run(0.5f);
         Assert.Equal(lobby, PhotonNetwork.room.Name);
         Assert.Equal("MultiPlayerScene", SceneManager.GetActiveScene().name);
@@ -206,7 +213,7 @@ public class BackendTests : GameTest
         OtherHostsRankedGame("device-2", "GOLD");
         string own = OtherHostsRankedGame("device-3", "BRONZE", false);
         StartGame();
-        Program.Do("click SearchRanked");
+        SearchRanked();
         Engine.Run(0.5f);
         Assert.Contains(PlayFabHandler.Instance.GetUserId(), Games().Single(g => g.LobbyID == own).PlayerUserIds);
         Assert.Equal("GOLD", Games().Single(g => g.LobbyID == PhotonNetwork.room.Name).Tags["RANK"]);
@@ -221,7 +228,7 @@ public class BackendTests : GameTest
         List<PlayFabErrorCode> errors = new List<PlayFabErrorCode>();
         PlayFabHandler.onPlayFabError += e => errors.Add(e);
         StartGame();
-        Program.Do("click SearchRanked");
+        SearchRanked();
         Engine.Run(0.5f);
         Assert.Equal(new[] { PlayFabErrorCode.UnknownError }, errors);
         Assert.Equal(next, PhotonNetwork.room.Name);
@@ -233,7 +240,7 @@ public class BackendTests : GameTest
         string first = OtherHostsRankedGame("device-2", "BRONZE");
         string second = OtherHostsRankedGame("device-3", "SILVER");
         StartGame();
-        Program.Do("click SearchRanked");
+        SearchRanked();
         Backend.DeregisterGame(first);
         Engine.Run(0.04f);
         Backend.DeregisterGame(second);
@@ -264,7 +271,7 @@ public class BackendTests : GameTest
     public void J19_HeartbeatWhileMasterAndTheLobbyClosesAndGoesWithTheHost()
     {
         StartGame();
-        Program.Do("click SearchRanked");
+        SearchRanked();
         Engine.Run(0.3f);
         string lobby = PhotonNetwork.room.Name;
         System.IO.StringWriter log = new System.IO.StringWriter();
