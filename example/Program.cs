@@ -121,6 +121,8 @@ public static class Program
         if (image != null && image.fillAmount < 1) sb.Append(" fill=").Append(image.fillAmount.ToString("0.00", CultureInfo.InvariantCulture));
         RawImage raw = go.GetComponent<RawImage>();
         if (raw != null && raw.texture != null) sb.Append(" texture=").Append(raw.texture.ToString());
+        Renderer renderer = go.GetComponent<Renderer>();
+        if (renderer != null) sb.Append(" [").Append(string.Join("; ", renderer.materials.Select(m => m.ToString()))).Append(']');
         if (go.transform.localScale != Vector3.one) sb.Append(" scale=").Append(go.transform.localScale);
         sb.Append('\n');
         foreach (Transform child in go.transform) Show(child.gameObject, depth + 1, sb);

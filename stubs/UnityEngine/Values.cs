@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 
@@ -51,6 +52,14 @@ namespace UnityEngine
         public Vector2 GetTextureOffset(string property) { offsets.TryGetValue(property, out Vector2 v); return v; }
         public void SetTextureScale(string property, Vector2 v) { scales[property] = v; }
         public Vector2 GetTextureScale(string property) { return scales.TryGetValue(property, out Vector2 v) ? v : Vector2.one; }
+
+        public override string ToString()
+        {
+            string text = name;
+            foreach (string p in textures.Keys.Union(offsets.Keys).Union(scales.Keys))
+                text += " " + p + "=" + GetTexture(p)?.name + " offset" + GetTextureOffset(p) + " scale" + GetTextureScale(p);
+            return text;
+        }
     }
 
     public class Renderer : Component
