@@ -8,6 +8,7 @@ public static partial class Scenes
     /// <summary>The Home scene's engine-only helpers: button zoom, paged layout, sounds, coins, notification, shirt.</summary>
     static void HomeHelpers(GameObject canvas)
     {
+        Program.EventTargets.UnionWith(new[] { typeof(Curver), typeof(SFX), typeof(Notification), typeof(DebugAnimationEvent) });
         Add<ButtonScaler>(canvas, "DesiredScale", new Vector3(1.2f, 1.2f, 1.2f));
         Add<Curver>(Make("Curver"));
 

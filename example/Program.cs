@@ -17,6 +17,12 @@ public static class Program
     /// <summary>Actions beside the common ones, added by the scenes that offer them.</summary>
     public static readonly Dictionary<string, Action<string>> Actions = new Dictionary<string, Action<string>>();
 
+    /// <summary>
+    /// The scripts whose methods the scenes' animation events and UnityEvents call; `call` reaches
+    /// only these and GameObject.SetActive, nothing that a purchase or a check guards.
+    /// </summary>
+    public static readonly HashSet<Type> EventTargets = new HashSet<Type>() { typeof(GameObject) };
+
     public static int Main(string[] args)
     {
         Scenes.RegisterAll();
@@ -82,10 +88,10 @@ public static class Program
         string[] a = rest.Split(' ');
         GameObject go = SceneFile.Named(a[0]);
         if (go == null) return "no object " + a[0];
-        foreach (object target in new object[] { go }.Concat(go.GetComponents<Component>()))
-            foreach (MethodInfo m in target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+        foreach (object target in new object[] { go }.Concat(go.GetComponents<Component>()).Where(t => EventTargets.Contains(t.GetType())))
+            foreach (MethodInfo m in target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public))
             {
-                if (m.Name != a[1] || m.GetParameters().Length != a.Length - 2) continue;
+                if (m.Name != a[1] || m.GetParameters().Length != a.Length - 2 || target is GameObject && m.Name != "SetActive") continue;
                 object[] args = m.GetParameters().Select((p, i) => Parse(a[i + 2], p.ParameterType)).ToArray();
                 object result = m.Invoke(m.IsStatic ? null : target, args);
                 return result is Array list ? string.Join(" ", list.Cast<object>()) : result == null ? "done" : result.ToString();
