@@ -9,6 +9,7 @@ public static partial class Scenes
     /// <summary>Home's screens: the menu and its windows, roulette, customization, ads, offer and cross promotion.</summary>
     static partial void HomeScreens(GameObject canvas)
     {
+        Program.EventTargets.UnionWith(new[] { typeof(AnimatorControler), typeof(AdsShower) });
         GameObject menuObject = Make("Menu", canvas);
         Add<Animator>(menuObject);
         ShopScript shopScript = Add<ShopScript>(menuObject);
