@@ -20,7 +20,6 @@ public static class PhotonNetwork
     public static PhotonPlayer player { get; } = new PhotonPlayer { NickName = "" };
     public static string playerName { get { return player.NickName; } set { player.NickName = value; } }
     public static bool connected { get; private set; }
-    public static bool connectedAndReady { get { return connected; } }
     public static bool inRoom { get { return joined != null; } }
     public static Room room { get { return joined == null ? null : new Room(joined); } }
     public static bool isMasterClient { get { return player.IsMasterClient; } }

@@ -76,12 +76,6 @@ namespace PlayFab
             Change(t => { if (value == null) t.Data.Remove(key); else t.Data[key] = value; });
         }
 
-        /// <summary>Starts a new version of a statistic (a leaderboard reset); returns the new version.</summary>
-        public static uint IncrementStatisticVersion(string name)
-        {
-            return Run(true, t => t.StatisticVersions[name] = Version(t, name) + 1);
-        }
-
         // Accounts
 
         /// <summary>Logs in with a device id, creating the account if needed; returns the account id.</summary>
@@ -250,11 +244,6 @@ namespace PlayFab
                 .Select(s => new StatisticValue { StatisticName = s.StatisticName, Value = s.Value, Version = s.Version }).ToList());
         }
 
-        public static void SetStatistic(string playFabId, string name, int value)
-        {
-            UpdateStatistics(playFabId, new List<StatisticUpdate> { new StatisticUpdate { StatisticName = name, Value = value } });
-        }
-
         internal static void UpdateStatistics(string playFabId, List<StatisticUpdate> updates)
         {
             Change(t =>
@@ -365,7 +354,7 @@ namespace PlayFab
             return ticket != null && RedeemTicket(playFabId, lobbyId, ticket);
         }
 
-        public static void SetLobbyState(string lobbyId, GameInstanceState state)
+        internal static void SetLobbyState(string lobbyId, GameInstanceState state)
         {
             Change(t => FindLobby(t, lobbyId).State = state);
         }
