@@ -61,7 +61,7 @@ public static partial class Scenes
             icons[i] = (RectTransform)Button(tabs[i], tab, i < 2 ? () => menu.ChangeIconSize(icon) : (Action)null).transform;
         }
         Add<Animation>(icons[2].gameObject);
-        Button("CustomizeButton", bar, () => { menu.ChangeState("Customization"); menu.ChangeIconSize(2); });
+        Button("CustomizeButton", bar, () => { menu.ChangeState("Customization"); menu.ChangeIconSize(2); }, true, "UIZoomable");
 
         GameObject settings = Make("SettingsWindow", canvas, false);
         Button("CloseSettings", settings, () => settings.SetActive(false));

@@ -106,7 +106,7 @@ public static class Program
         return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
     }
 
-    /// <summary>The active objects, a line each, with their texts, fills and sprites.</summary>
+    /// <summary>The active objects, a line each, with their texts, fills, sprites, materials, positions and scales.</summary>
     public static string Show()
     {
         StringBuilder sb = new StringBuilder("scene " + SceneManager.GetActiveScene().name + "\n");
@@ -128,7 +128,8 @@ public static class Program
         RawImage raw = go.GetComponent<RawImage>();
         if (raw != null && raw.texture != null) sb.Append(" texture=").Append(raw.texture.ToString());
         Renderer renderer = go.GetComponent<Renderer>();
-        if (renderer != null) sb.Append(" [").Append(string.Join("; ", renderer.materials.Select(m => m.ToString()))).Append(']');
+        if (renderer != null && renderer.materials.Length > 0) sb.Append(" [").Append(string.Join("; ", renderer.materials.Select(m => m.ToString()))).Append(']');
+        if (go.transform.position != Vector3.zero) sb.Append(" at ").Append(go.transform.position);
         if (go.transform.localScale != Vector3.one) sb.Append(" scale=").Append(go.transform.localScale);
         sb.Append('\n');
         foreach (Transform child in go.transform) Show(child.gameObject, depth + 1, sb);

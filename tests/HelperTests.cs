@@ -19,9 +19,8 @@ public class HelperTests : GameTest
     public void J2_HeldZoomableButtonGrowsAndShrinksOnRelease()
     {
         StartGame();
-        GameObject button = SceneFile.Make("Zoom", SceneFile.Named("Canvas"), true, "UIZoomable");
-        SceneFile.Add<Button>(button);
-        Engine.Click("Zoom");
+        GameObject button = SceneFile.Named("CustomizeButton");
+        Engine.Click("CustomizeButton");
         Assert.True(button.transform.localScale.x > 1.05f);
         Engine.Run(1);
         Assert.Equal(1f, button.transform.localScale.x, 2);
