@@ -254,9 +254,7 @@ namespace UnityEngine
     {
         public static float time;
         public static float deltaTime;
-        public static float fixedDeltaTime { get { return Engine.Step; } }
         public static float realtimeSinceStartup { get { return time; } }
-        public static int frameCount { get { return Engine.frame; } }
     }
 
     public enum KeyCode { None, Backspace, Tab, Return, Escape, Space, Alpha0, Alpha1, Alpha2, Alpha3, A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z, UpArrow, DownArrow, RightArrow, LeftArrow, Mouse0 }

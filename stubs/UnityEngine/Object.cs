@@ -123,18 +123,6 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public T GetComponentInChildren<T>()
-        {
-            T own = GetComponent<T>();
-            if (own != null) return own;
-            foreach (Transform child in transform.children)
-            {
-                T found = child.gameObject.GetComponentInChildren<T>();
-                if (found != null) return found;
-            }
-            return default(T);
-        }
-
         internal IEnumerable<Component> Components { get { return components; } }
 
         public static GameObject Find(string name)
@@ -148,8 +136,6 @@ namespace UnityEngine
             foreach (GameObject go in Engine.objects) if (go.tag == tag && go.activeInHierarchy) return go;
             return null;
         }
-
-        public bool CompareTag(string tag) { return this.tag == tag; }
 
         internal void DestroyNow()
         {
@@ -173,8 +159,6 @@ namespace UnityEngine
         public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
         public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
-        public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
-        public bool CompareTag(string tag) { return gameObject.tag == tag; }
     }
 
     public class Behaviour : Component
@@ -221,7 +205,6 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, -1); }
         public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.AddInvoke(this, methodName, time, repeatRate); }
-        public void CancelInvoke() { Engine.invokes.RemoveAll(i => i.owner == this); }
 
         public static void print(object message) { Debug.Log(message); }
     }
@@ -270,16 +253,7 @@ namespace UnityEngine
             parentTransform.children.Insert(0, this);
         }
 
-        public void SetAsLastSibling()
-        {
-            parentTransform.children.Remove(this);
-            parentTransform.children.Add(this);
-        }
-
-        public int GetSiblingIndex() { return parentTransform == null ? 0 : parentTransform.children.IndexOf(this); }
-
         public Quaternion rotation { get { return rot; } set { rot = value; euler = value.eulerAngles; } }
-        public Vector3 eulerAngles { get { return euler; } set { localEulerAngles = value; } }
 
         /// <summary>The engine keeps each angle within 0..360, as Unity reports them.</summary>
         public Vector3 localEulerAngles
@@ -295,7 +269,6 @@ namespace UnityEngine
         }
 
         public void Translate(Vector3 translation) { position += rot * translation; }
-        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
 
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
     }
@@ -310,11 +283,8 @@ namespace UnityEngine
     }
 
     [AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field)]
     public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-    [AttributeUsage(AttributeTargets.Field)]
-    public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
     [AttributeUsage(AttributeTargets.Class)] public class ExecuteInEditMode : Attribute { }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class RequireComponent : Attribute

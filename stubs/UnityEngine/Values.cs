@@ -94,7 +94,6 @@ namespace UnityEngine
         public void AddClip(AnimationClip clip, string newName) { clips[newName] = clip; }
         public AnimationClip GetClip(string name) { clips.TryGetValue(name, out AnimationClip c); return c; }
         public bool Play() { playCount++; return true; }
-        public bool Play(string animation) { clip = GetClip(animation) ?? clip; return Play(); }
     }
 
     public class AudioClip : Object
