@@ -122,7 +122,7 @@ public class PhotonConnection : Photon.PunBehaviour
         _wasMaster = PhotonNetwork.isMasterClient;
         if (UserFoundOpp())
         {
-            SceneManager.LoadScene("MultiPlayerScene");
+            LoadMatch();
         }
     }
 
@@ -136,7 +136,18 @@ public class PhotonConnection : Photon.PunBehaviour
             if (onHostJoinedRoom != null)
                 onHostJoinedRoom.Invoke();
         }
-        SceneManager.LoadScene("MultiPlayerScene");
+        LoadMatch();
+    }
+
+    /// <summary>
+    /// The match starts once; a player coming into a match already on keeps it going.
+    /// </summary>
+    void LoadMatch()
+    {
+        if (SceneManager.GetActiveScene().name != "MultiPlayerScene")
+        {
+            SceneManager.LoadScene("MultiPlayerScene");
+        }
     }
 
     public override void OnPhotonJoinRoomFailed(object[] codeAndMsg)
