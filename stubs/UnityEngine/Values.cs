@@ -12,8 +12,6 @@ namespace UnityEngine
     public class Texture : Object
     {
         public int width, height;
-        public Texture() { }
-        public Texture(string name, int width, int height) { this.name = name; this.width = width; this.height = height; }
         public override string ToString() { return name + " " + width + "x" + height; }
 
         /// <summary>A PNG's size comes from its header (IHDR); any other bytes give no texture.</summary>
