@@ -19,8 +19,7 @@ public class PhotonConnection : Photon.PunBehaviour
     [SerializeField]
     string gameVersion = "1.0";
 
-    bool _searchWaiting;
-    string roomToJoin;
+    Action afterConnect;
     bool _wasMaster;
 
     void Awake()
@@ -57,14 +56,25 @@ public class PhotonConnection : Photon.PunBehaviour
     /// </summary>
     public void Connect()
     {
-        _searchWaiting = true;
-        PhotonNetwork.ConnectUsingSettings(gameVersion);
+        WhenConnected(() => PlayFabHandler.Instance.RegisterGameFromServer(PhotonNetwork.ServerAddress, region, false, string.Empty));
+    }
+
+    /// <summary>
+    /// The friend polling asks who is online, which needs a connected client.
+    /// </summary>
+    public void FindFriends(string[] ids)
+    {
+        if (!PhotonNetwork.connected)
+        {
+            PhotonNetwork.ConnectUsingSettings(gameVersion);
+        }
+        PhotonNetwork.FindFriends(ids);
     }
 
     public void CreateRoom(string lobby, ELO_RANK rank)
     {
         Debug.Log("Creating " + rank + " room " + lobby);
-        PhotonNetwork.CreateRoom(lobby, new RoomOptions() { MaxPlayers = 2 }, TypedLobby.Default);
+        Create(lobby);
     }
 
     public void JoinRankedGame(string lobby)
@@ -74,7 +84,7 @@ public class PhotonConnection : Photon.PunBehaviour
 
     public void CreateFriendRoom(string lobby)
     {
-        PhotonNetwork.CreateRoom(lobby, new RoomOptions() { MaxPlayers = 2 }, TypedLobby.Default);
+        Create(lobby);
     }
 
     public void JoinFriendGame(string lobby)
@@ -90,30 +100,39 @@ public class PhotonConnection : Photon.PunBehaviour
         return PhotonNetwork.inRoom && PhotonNetwork.room.PlayerCount == 2;
     }
 
+    void Create(string lobby)
+    {
+        WhenConnected(() => PhotonNetwork.CreateRoom(lobby, new RoomOptions() { MaxPlayers = 2 }, TypedLobby.Default));
+    }
+
     void Join(string lobby)
+    {
+        WhenConnected(() => PhotonNetwork.JoinRoom(lobby));
+    }
+
+    /// <summary>
+    /// Runs the action now when connected, or connects and runs it once connected.
+    /// </summary>
+    void WhenConnected(Action action)
     {
         if (PhotonNetwork.connected)
         {
-            PhotonNetwork.JoinRoom(lobby);
+            action();
         }
         else
         {
-            roomToJoin = lobby;
+            afterConnect = action;
             PhotonNetwork.ConnectUsingSettings(gameVersion);
         }
     }
 
     public override void OnConnectedToMaster()
     {
-        if (roomToJoin != null)
+        if (afterConnect != null)
         {
-            PhotonNetwork.JoinRoom(roomToJoin);
-            roomToJoin = null;
-        }
-        else if (_searchWaiting)
-        {
-            _searchWaiting = false;
-            PlayFabHandler.Instance.RegisterGameFromServer(PhotonNetwork.ServerAddress, region, false, string.Empty);
+            Action action = afterConnect;
+            afterConnect = null;
+            action();
         }
     }
 

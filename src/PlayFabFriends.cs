@@ -20,12 +20,12 @@ public class PlayFabFriends
     }
 
     /// <summary>
-    /// Switched on while logged in with no list held, it asks for the friends list.
+    /// Switched on while logged in, it asks for the friends list, so Home's new rows get it.
     /// </summary>
     public void SetPoolState(bool state)
     {
         _poolOn = state;
-        if (state && friendList == null && PlayFabHandler.Instance.IsUserLogged())
+        if (state && PlayFabHandler.Instance.IsUserLogged())
         {
             PlayFabHandler.Instance.GetFriends();
         }
@@ -47,7 +47,7 @@ public class PlayFabFriends
         {
             ids[i] = friendList[i].playFabID;
         }
-        PhotonNetwork.FindFriends(ids);
+        PhotonConnection.Instance.FindFriends(ids);
     }
 
     public void ResetFriendGames()

@@ -347,6 +347,7 @@ public class PlayFabMatchmaker
         {
             playfabID = userID;
             GetPhotonAuthToken();
+            PlayFabHandler.Instance.GetPlayerElo();
         }
     }
 

@@ -184,14 +184,15 @@ public class BackendTests : GameTest
     }
 
     [Fact]
-    public void J18_RankedSearchWithNoGameRegistersConnectsAndHostsTheRoom()
+    public void J18_RankedSearchWithNoGameRegistersConnectsAndHostsTheRoomOfTheStoredRank()
     {
+        Backend.SetUserData(Backend.LoginDevice("device-1"), "ELO", "2600");
         StartGame();
         SearchRanked();
         Engine.Run(0.3f);
         GameInfo game = Games().Single();
         Assert.Equal(PlayFabHandler.Instance.GetUserId(), game.PlayerUserIds[0]);
-        Assert.Equal("BRONZE", game.Tags["RANK"]);
+        Assert.Equal("PLATINUM", game.Tags["RANK"]);
         Assert.True(PhotonNetwork.inRoom && PhotonNetwork.isMasterClient);
         Assert.Equal(game.LobbyID, PhotonNetwork.room.Name);
     }
@@ -245,7 +246,9 @@ public class BackendTests : GameTest
         Engine.Run(0.04f);
         Backend.DeregisterGame(second);
         Engine.Run(0.3f);
-        Assert.Equal(PlayFabHandler.Instance.GetUserId(), Games().Single().PlayerUserIds[0]);
+        GameInfo own = Games().Single();
+        Assert.Equal(PlayFabHandler.Instance.GetUserId(), own.PlayerUserIds[0]);
+        Assert.Equal(own.LobbyID, PhotonNetwork.room.Name);
     }
 
     [Fact]
@@ -314,7 +317,6 @@ public class BackendTests : GameTest
 
         string lobby = BenChallenges(ben);
         PhotonServer.CreateRoom(lobby, ben);
-        PhotonNetwork.ConnectUsingSettings("1.0");
         Engine.Run(5.5f);
         Assert.Equal("Ben", Find<Text>("ChallengerName").text);
         Assert.True(SceneFile.Named("Online0").activeSelf);
@@ -324,6 +326,10 @@ public class BackendTests : GameTest
         Engine.Run(0.5f);
         Assert.Equal(lobby, PhotonNetwork.room.Name);
         Assert.Equal("MultiPlayerScene", SceneManager.GetActiveScene().name);
+
+        PhotonNetwork.LeaveRoom();
+        Engine.Run(0.5f);
+        Assert.Equal("Ben", Find<Text>("FriendName0").text);
     }
 
     [Fact]
