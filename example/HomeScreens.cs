@@ -207,7 +207,8 @@ public static partial class Scenes
 
 /// <summary>
 /// Unity's part for the menu's Animator: entering a state runs its clip's events, which show the
-/// state's window and set the mode button. The default state is Campaign.
+/// state's window and set the mode button. The default state is Campaign; a played state (the
+/// game plays only CampaingWindow) is entered again.
 /// </summary>
 class MenuStates : MonoBehaviour
 {
@@ -218,7 +219,9 @@ class MenuStates : MonoBehaviour
 
     void Update()
     {
-        foreach (string state in States) if (GetComponent<Animator>().GetBool(state) && state != entered) Enter(state);
+        Animator animator = GetComponent<Animator>();
+        foreach (string state in States) if (animator.GetBool(state) && state != entered) Enter(state);
+        if (animator.playing == "CampaingWindow") { animator.playing = null; Enter("Campaign"); }
     }
 
     void Enter(string state)

@@ -26,7 +26,7 @@ public static partial class Scenes
         };
 
         string port = Environment.GetEnvironmentVariable("PROMO_PORT");
-        if (port != null && promoServer == null)
+        if (!string.IsNullOrEmpty(port) && promoServer == null)
         {
             promoServer = new PromoServer(int.Parse(port));
         }

@@ -19,7 +19,7 @@ public static class Program
 
     /// <summary>
     /// The scripts whose methods the scenes' animation events and UnityEvents call; `call` reaches
-    /// only these and GameObject.SetActive, nothing that a purchase or a check guards.
+    /// only the methods these declare and GameObject.SetActive, nothing that a purchase or a check guards.
     /// </summary>
     public static readonly HashSet<Type> EventTargets = new HashSet<Type>() { typeof(GameObject) };
 
@@ -62,7 +62,7 @@ public static class Program
                 Engine.Run(float.Parse(rest, CultureInfo.InvariantCulture));
                 return;
             case "call":
-                Console.WriteLine(Call(rest));
+                Engine.Catch(() => Console.WriteLine(Call(rest)));
                 break;
             case "add":
                 string[] names = rest.Split(' ');
@@ -89,7 +89,7 @@ public static class Program
         GameObject go = SceneFile.Named(a[0]);
         if (go == null) return "no object " + a[0];
         foreach (object target in new object[] { go }.Concat(go.GetComponents<Component>()).Where(t => EventTargets.Contains(t.GetType())))
-            foreach (MethodInfo m in target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public))
+            foreach (MethodInfo m in target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.DeclaredOnly))
             {
                 if (m.Name != a[1] || m.GetParameters().Length != a.Length - 2 || target is GameObject && m.Name != "SetActive") continue;
                 object[] args = m.GetParameters().Select((p, i) => Parse(a[i + 2], p.ParameterType)).ToArray();
@@ -106,7 +106,7 @@ public static class Program
         return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
     }
 
-    /// <summary>The active objects, a line each, with their texts, fills, sprites, materials, positions and scales.</summary>
+    /// <summary>The active objects, a line each, with their texts, fills, sprites, materials, sizes, positions and scales.</summary>
     public static string Show()
     {
         StringBuilder sb = new StringBuilder("scene " + SceneManager.GetActiveScene().name + "\n");
@@ -129,6 +129,7 @@ public static class Program
         if (raw != null && raw.texture != null) sb.Append(" texture=").Append(raw.texture.ToString());
         Renderer renderer = go.GetComponent<Renderer>();
         if (renderer != null && renderer.materials.Length > 0) sb.Append(" [").Append(string.Join("; ", renderer.materials.Select(m => m.ToString()))).Append(']');
+        if (go.transform is RectTransform rect && rect.sizeDelta != Vector2.zero) sb.Append(" size=").Append(rect.sizeDelta);
         if (go.transform.position != Vector3.zero) sb.Append(" at ").Append(go.transform.position);
         if (go.transform.localScale != Vector3.one) sb.Append(" scale=").Append(go.transform.localScale);
         sb.Append('\n');

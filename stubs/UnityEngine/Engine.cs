@@ -54,7 +54,7 @@ namespace UnityEngine
             SceneManager.LoadPending();
             Action[] actions;
             lock (posted) { actions = posted.ToArray(); posted.Clear(); }
-            foreach (Action a in actions) a();
+            foreach (Action a in actions) Catch(a);
             foreach (Behaviour b in Live())
                 if (!b.started && b.enabled && b.gameObject.activeInHierarchy)
                 {
@@ -68,7 +68,7 @@ namespace UnityEngine
             {
                 if (inv.due > Time.time + 1e-4f || inv.owner == null) continue;
                 if (inv.repeat < 0) invokes.Remove(inv); else inv.due += inv.repeat;
-                FindMethod(inv.owner.GetType(), inv.method, 0).Invoke(inv.owner, null);
+                Send(inv.owner, inv.method);
             }
             invokes.RemoveAll(i => i.owner == null);
             foreach (Behaviour b in Live())
@@ -92,11 +92,18 @@ namespace UnityEngine
             Input.mouseHeld = true;
             for (int i = 0; i < 3; i++) Frame();
             Input.mouseHeld = false;
-            button.onClick.Invoke();
+            Catch(button.onClick.Invoke);
             return true;
         }
 
         public static void Key(KeyCode key) { Input.pressed.Add(key); }
+
+        /// <summary>Runs the game's code as Unity does: an exception is logged and the engine goes on.</summary>
+        public static void Catch(Action action)
+        {
+            try { action(); }
+            catch (Exception e) { Debug.LogException(e is TargetInvocationException t ? t.InnerException : e); }
+        }
 
         /// <summary>Delivers a collision between two objects to both of them.</summary>
         public static void Collide(GameObject a, GameObject b, Vector3 point)
@@ -146,7 +153,7 @@ namespace UnityEngine
             MethodInfo m = FindMethod(b.GetType(), message, args.Length);
             if (m == null) return null;
             try { return m.Invoke(b, args); }
-            catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); return null; }
+            catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return null; }
         }
 
         internal static MethodInfo FindMethod(Type type, string name, int args)
@@ -172,7 +179,7 @@ namespace UnityEngine
                 IEnumerator top = co.stack.Peek();
                 bool more;
                 try { more = top.MoveNext(); }
-                catch (Exception) { co.done = true; throw; }
+                catch (Exception e) { co.done = true; Debug.LogException(e); return; }
                 if (!more)
                 {
                     co.stack.Pop();

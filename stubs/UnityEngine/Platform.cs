@@ -45,6 +45,7 @@ namespace UnityEngine
         public static void Log(object message) { Console.WriteLine(message); }
         public static void LogWarning(object message) { Console.WriteLine("WARNING: " + message); }
         public static void LogError(object message) { Console.WriteLine("ERROR: " + message); }
+        public static void LogException(Exception exception) { Console.WriteLine(exception); }
     }
 
     public static class PlayerPrefs

@@ -104,8 +104,14 @@ namespace UnityEngine
         public AudioClip clip;
         public float volume = 1f, pitch = 1f;
         public AudioClip lastPlayed;
-        public void Play() { lastPlayed = clip; }
-        public void PlayOneShot(AudioClip clip) { lastPlayed = clip; }
+        public void Play() { PlayOneShot(clip); }
+
+        /// <summary>Prints the clip with the volume and pitch the source has when the frame's sound is mixed (the next frame).</summary>
+        public void PlayOneShot(AudioClip clip)
+        {
+            lastPlayed = clip;
+            Engine.Post(() => Console.WriteLine(FormattableString.Invariant($"[Audio] {clip.name} volume {volume} pitch {pitch}")));
+        }
     }
 
     public class Rigidbody : Component
