@@ -316,7 +316,7 @@ namespace UnityEngine.SceneManagement
             foreach (GameObject go in Engine.Objects) if (go.transform.parent == null && !go.keepOnLoad) go.DestroyNow();
             active = new Scene { name = name };
             Engine.Build(builders[name]);
-            sceneLoaded?.Invoke(active, LoadSceneMode.Single);
+            Engine.Catch(() => sceneLoaded?.Invoke(active, LoadSceneMode.Single));
         }
 
         internal static void Reset()
