@@ -39,6 +39,7 @@ namespace PlayFab
         static readonly JsonSerializerSettings settings = new JsonSerializerSettings { Formatting = Formatting.Indented, Converters = { new StringEnumConverter() } };
         static readonly object gate = new object();
         static Dictionary<string, Title> titles = new Dictionary<string, Title>();
+        static readonly TimeSpan LobbyTimeout = TimeSpan.FromSeconds(90);
 
         class Title
         {
@@ -440,6 +441,8 @@ namespace PlayFab
                     titles = (File.Exists(file) ? JsonConvert.DeserializeObject<Dictionary<string, Title>>(File.ReadAllText(file), settings) : null)
                         ?? new Dictionary<string, Title>();
                     if (!titles.TryGetValue(key, out Title title)) titles[key] = title = new Title();
+                    // A game whose last heartbeat (or registration) is older than two of the game's 45 s beats is gone.
+                    foreach (Lobby gone in title.Lobbies.Values.Where(l => DateTime.UtcNow - l.Heartbeat > LobbyTimeout).ToList()) title.Lobbies.Remove(gone.Id);
                     T result = request(title);
                     if (change)
                     {
