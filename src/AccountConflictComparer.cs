@@ -193,9 +193,14 @@ public class AccountConflictComparer : MonoBehaviour
 
     /// <summary>
     /// Unsubscribes and clears onLinkingDone so callbacks from this link run once and a later
-    /// Activate starts fresh.
+    /// Activate starts fresh. A failed link pushes nothing and keeps onLinkingDone; the Activate
+    /// that the failure brings subscribes again.
     /// </summary>
     void FacebookAccountLinked (bool valid) {
+        if (!valid) {
+            PlayFabHandler.onFacebookAccountLinked -= FacebookAccountLinked;
+            return;
+        }
         comparePopUp.SetActive(false);
         warningPopUp.SetActive(false);
         loadingCompareAccounts.SetActive(false);
@@ -206,5 +211,10 @@ public class AccountConflictComparer : MonoBehaviour
             onLinkingDone();
         }
         onLinkingDone = null;
+    }
+
+    void OnDestroy () {
+        PlayFabHandler.onPlayerDataReceived -= OtherAccountDataReceived;
+        PlayFabHandler.onFacebookAccountLinked -= FacebookAccountLinked;
     }
 }

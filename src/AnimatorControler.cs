@@ -94,6 +94,7 @@ public class AnimatorControler : MonoBehaviour {
             }
             else
             {
+                current_status = STATUS.MAIN;
                 _leftOnlineGame = false;
             }
             // Counted whenever the key exists, whatever its value.
@@ -319,10 +320,11 @@ public class AnimatorControler : MonoBehaviour {
 	// Use this for initialization
 	IEnumerator Start () {
 
-        // Waits 0.5 s before the daily checks. Only the day of the month is compared with lastDay.
+        // Waits 0.5 s before the daily checks. The day count since 1 January of year 1 is compared
+        // with lastDay, so the same day of another month is a new day.
         yield return new WaitForSeconds(0.5f);
 
-        int currDay = System.DateTime.Now.Day;
+        int currDay = (int)(System.DateTime.Now.Ticks / System.TimeSpan.TicksPerDay);
         if(currDay != DataSaveManager.lastDay)
         {
             LevelScriptMenu.Called = true;

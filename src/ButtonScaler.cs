@@ -21,7 +21,7 @@ public class ButtonScaler : MonoBehaviour {
         // back to 1.
         if (Input.GetMouseButton(0))
         {
-            if (currSelected != null && LastSelected != null && LastSelected != currSelected)
+            if (EventSystem.current.currentSelectedGameObject != null && LastSelected != null && LastSelected != EventSystem.current.currentSelectedGameObject.transform)
             {
                 LastSelected.localScale = new Vector3(1, 1, 1);
             }

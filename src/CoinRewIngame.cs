@@ -46,7 +46,7 @@ public class CoinRewIngame : MonoBehaviour {
         yield return new WaitForEndOfFrame();
         // Moves the coin four parents up after one frame, so it needs at least four ancestors.
         transform.SetParent(transform.parent.parent.parent.parent);
-        yield return new WaitForSeconds(TimeAfterExplosion + Random.Range(0,1));
+        yield return new WaitForSeconds(TimeAfterExplosion + Random.Range(0f, 1f));
         ClosingDone = true;
         ClosestPos = FinalPos.position;
     }

@@ -158,11 +158,12 @@ public class PlayFabFacebookFriend
     {
         WWW www = new WWW(pictureURL);
         yield return www;
-        if(www.texture != null)
+        if(string.IsNullOrEmpty(www.error))
         {
             pic = www.texture;
             ui.SetPic(pic);
         }        
+        www.Dispose();
     }
 
     internal Texture2D GetPic()

@@ -197,13 +197,11 @@ public class PlayFabHandler : MonoBehaviour
     }
     public void UpdatePlayerName(string newName)
     {
-        // The name is cached before the request is sent, so a failed update still leaves the new
-        // name cached and a retry with the same name is skipped.
+        // The name is cached when the server confirms it, so a failed update is sent again.
         if (userName != newName)
         {
             _isBusy = true;
             Debug.Log("Updating player name to " + newName);
-            userName = newName;
             CurrentRequest = PLAYFABREQUEST.UPDATE_NAME;
             PlayFabManager.UpdatePlayerName(newName);
         }
@@ -700,6 +698,7 @@ public class PlayFabHandler : MonoBehaviour
     void OnNameUpdated(UpdateUserTitleDisplayNameResult result)
     {
         _isBusy = false;
+        userName = result.DisplayName;
         if (onNameUpdated != null)
             onNameUpdated.Invoke(result.DisplayName);
 
@@ -971,8 +970,7 @@ public class PlayFabHandler : MonoBehaviour
                 string rank;
                 if (result.Games[i].Tags.TryGetValue("RANK", out rank))
                 {
-                    // The second argument is a literal string, not the first player id.
-                    infos.Add(new RankedGameInfo(result.Games[i].LobbyID, "result.Games[i].PlayerUserIds[0]", rank, result.Games[i].RunTime));
+                    infos.Add(new RankedGameInfo(result.Games[i].LobbyID, result.Games[i].PlayerUserIds.Count > 0 ? result.Games[i].PlayerUserIds[0] : string.Empty, rank, result.Games[i].RunTime));
                 }
                 else
                 {
@@ -1023,12 +1021,6 @@ public class PlayFabHandler : MonoBehaviour
                 friends.ClearFriends();
             }
         }
-
-        // Cleared right after starting a new request, so the request set by LinkFacebook,
-        // LoginWithFacebook or PlayFabLogin is overwritten; their errors then take the default
-        // branch, and a failed login does not set the logged-out state or raise a failed login
-        // event.
-        CurrentRequest = PLAYFABREQUEST.NONE;
     }
 
     IEnumerator LinkDeviceUnlinkFacebookProcess()
@@ -1058,7 +1050,7 @@ public class PlayFabHandler : MonoBehaviour
         for (int i = 0; i < result.GameCount; i++)
         {
             // Each game adds exactly one entry, so infos[i] below refers to the game just added.
-            infos.Add(new FriendGameInfo(result.Games[i].LobbyID, result.Games[i].PlayerUserIds[0], result.Games[i].GameServerStateEnum == GameInstanceState.Open));
+            infos.Add(new FriendGameInfo(result.Games[i].LobbyID, result.Games[i].PlayerUserIds.Count > 0 ? result.Games[i].PlayerUserIds[0] : string.Empty, result.Games[i].GameServerStateEnum == GameInstanceState.Open));
 
             if (result.Games[i].Tags.ContainsKey("ExpectedFriend"))
             {
@@ -1096,8 +1088,6 @@ public class PlayFabHandler : MonoBehaviour
                 friends.SetPoolState(true);
             }
         }
-
-        CurrentRequest = PLAYFABREQUEST.NONE;
     }
 
     void OnGetPlayerData(GetUserDataResult result)

@@ -193,9 +193,8 @@ public class PlayFabMatchmaker
     }
 
     /// <summary>
-    /// Games of the player's own rank come first, shortest running time first. Among other ranks,
-    /// games of different ranks are ordered by shortest running time, while games of the same rank
-    /// are ordered by longest running time.
+    /// Games of the player's own rank come first, shortest running time first, then the games of
+    /// other ranks, shortest running time first.
     /// </summary>
     void SortGames()
     {
@@ -221,7 +220,7 @@ public class PlayFabMatchmaker
                 }
                 else
                 {
-                    return y.GetRunningTime().CompareTo(x.GetRunningTime());
+                    return x.GetRunningTime().CompareTo(y.GetRunningTime());
                 }
             }
         });
@@ -317,8 +316,11 @@ public class PlayFabMatchmaker
         if (match_type == MATCHTYPES.RANKED)
         {
             // Removes the candidate that failed, which is always index 0 after sorting, and then
-            // tries the next one.
-            currentRankedGames.RemoveAt(joinCandidate);
+            // tries the next one. A failed own game is in no list, so nothing is removed for it.
+            if (currentRankedGames.Count > 0)
+            {
+                currentRankedGames.RemoveAt(joinCandidate);
+            }
             JoinBestRankedGame();            
         }
         else
@@ -334,6 +336,7 @@ public class PlayFabMatchmaker
         Debug.Log("Trying to matchmake with " + friendID);
         this.friendID = friendID;
         this.currentLobby = lobbyID;
+        currentJoinTries = 0;
         _isMaster = false;
         SetMatchType(MATCHTYPES.FRIEND);
         PlayFabHandler.Instance.Matchmake(this.currentLobby);
@@ -374,8 +377,9 @@ public class PlayFabMatchmaker
     }
 
     /// <summary>
-    /// The try counter is reset only when a fresh list of ranked games arrives. From the second
-    /// invalid result onward this client registers its own game instead of trying another.
+    /// The try counter is reset when a fresh list of ranked games arrives or a friend game is
+    /// joined. From the second invalid result onward this client registers its own game instead
+    /// of trying another.
     /// </summary>
     void OnGameValidated(bool valid)
     {

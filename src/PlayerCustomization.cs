@@ -34,6 +34,7 @@ public class PlayerCustomization : MonoBehaviour {
 	//stat bars variables
 
 	private float currentPower, currentEffect, currentAcc;
+	private Coroutine addedBars;
 
 	[SerializeField]
 	private Image currentPowerFill, addPowerFill, currentEffectFill, addEffectFill, currentAccFill, addAccFill;
@@ -101,12 +102,13 @@ public class PlayerCustomization : MonoBehaviour {
 	/// <summary>
 	/// Leaving the screen drops any unbought preview. The materials are shared assets, so they are
 	/// set back to the equipped textures and the selection is reset to match. The null check covers
-	/// only the animator and camera calls.
+	/// only the preview objects, animator and camera calls.
 	/// </summary>
 	private void OnDisable()
 	{
 		if (Custom3DObjects != null)
 		{
+			Custom3DObjects.SetActive(false);
 			customAnimator.SetBool("girado", false);
 			customCam.Reset();
 		}
@@ -263,13 +265,14 @@ public class PlayerCustomization : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// StopAllCoroutines also cancels AnimateCurrentBars, so two coroutines never write the same
-	/// bars.
+	/// Stops only the previous AnimateAddedBars, so two coroutines never write the same bars and
+	/// AnimateCurrentBars runs to its end.
 	/// </summary>
 	private void LoadAddedStatBars()
 	{
-		StopAllCoroutines();
-		StartCoroutine(AnimateAddedBars());
+		if (addedBars != null)
+			StopCoroutine(addedBars);
+		addedBars = StartCoroutine(AnimateAddedBars());
 	}
 
 	/// <summary>

@@ -14,7 +14,7 @@ public class Reordenator : MonoBehaviour {
 		if (lastChilds < transform.childCount) {
 			// Unity appends new children last; moving it first keeps the newest item on top.
 			transform.GetChild (transform.childCount - 1).SetAsFirstSibling ();
-			lastChilds = transform.childCount;
 		}
+		lastChilds = transform.childCount;
 	}
 }

@@ -22,7 +22,7 @@ public class TransformRefController : MonoBehaviour
     private void ReturnToOriginal()
     {
         _transform.position = _target.position;
-        _transform.Translate(originalDiff);
+        _transform.Translate(originalDiff, Space.World);
         _transform.position = new Vector3(transform.position.x,
                                           _ball.position.y,
                                           transform.position.z);

@@ -66,6 +66,10 @@ public class BackendTests : GameTest
         StartGame();
         Assert.Equal(new[] { false }, logins);
         Assert.Equal(PLAYFABSTATE.LOGGED_OUT, PlayFabHandler.Instance.GetState());
+
+        Program.Do("click FacebookLogin");
+        Engine.Run(0.2f);
+        Assert.Equal(new[] { false, false }, logins);
     }
 
     [Fact]
@@ -252,6 +256,17 @@ public class BackendTests : GameTest
     }
 
     [Fact]
+    public void OwnGameFailingItsFirstValidationSearchesAgain()
+    {
+        StartGame();
+        bool first = true;
+        PlayFabHandler.onRegisterGame += lobby => { if (first) Backend.DeregisterGame(lobby); first = false; };
+        SearchRanked();
+        Engine.Run(0.5f);
+        Assert.Equal(Games().Single().LobbyID, PhotonNetwork.room.Name);
+    }
+
+    [Fact]
     public void RankFollowsTheRatingThresholds()
     {
         StartGame();
@@ -341,5 +356,21 @@ public class BackendTests : GameTest
         Engine.Run(0.5f);
         Assert.False(PhotonNetwork.inRoom);
         Assert.False(SceneFile.Named("Join0").activeSelf);
+    }
+
+    [Fact]
+    public void EachFailedFriendValidationClearsTheChallengeAndRegistersNoGame()
+    {
+        string ben = StartWithFriendBen();
+        for (int i = 0; i < 2; i++)
+        {
+            string lobby = BenChallenges(ben);
+            Engine.Run(5.5f);
+            Engine.Click("AcceptChallenge");
+            Backend.DeregisterGame(lobby);
+            Engine.Run(0.5f);
+            Assert.False(SceneFile.Named("Join0").activeSelf);
+        }
+        Assert.Empty(Games());
     }
 }

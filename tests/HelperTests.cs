@@ -44,6 +44,12 @@ public class HelperTests : GameTest
         SceneFile.Make("Goal", SceneFile.Named("News"));
         Engine.Frame();
         Assert.Equal("Goal", Find<Transform>("News").GetChild(0).name);
+
+        Object.Destroy(SceneFile.Named("Goal"));
+        Engine.Frame();
+        SceneFile.Make("Save", SceneFile.Named("News"));
+        Engine.Frame();
+        Assert.Equal("Save", Find<Transform>("News").GetChild(0).name);
     }
 
     [Fact]

@@ -49,7 +49,7 @@ public class HomeScreensTests : GameTest
     static void StartSpunDay()
     {
         StartGame();
-        DataSaveManager.lastDay = DateTime.Now.Day;
+        DataSaveManager.lastDay = (int)(DateTime.Now.Ticks / TimeSpan.TicksPerDay);
         Engine.Run(0.5f);
     }
 
@@ -103,6 +103,7 @@ public class HomeScreensTests : GameTest
         Click("NextArrow");
         Back();
         Assert.False(Shown("CustomizationWindow"));
+        Assert.False(SceneFile.Named("Custom3DObjects").activeSelf);
         Assert.Equal("uniform1", shirt.mainTexture.name);
     }
 
@@ -170,7 +171,7 @@ public class HomeScreensTests : GameTest
         Click("CloseRoulette");
         Engine.Run(0.5f);
         Assert.False(Shown("RouletteWindow"));
-        Assert.Contains("\"lastDay\":" + DateTime.Now.Day, PlayerPrefs.GetString("SaveData"));
+        Assert.Contains("\"lastDay\":" + DateTime.Now.Ticks / TimeSpan.TicksPerDay, PlayerPrefs.GetString("SaveData"));
         Assert.Contains("\"coin\":" + Coins, Cloud("Data"));
     }
 

@@ -116,6 +116,7 @@ public class MatchTests : GameTest
         Find<Transform>("Main Camera").position = new Vector3(2f, 3f, -6f);
         Find<Transform>("Ball").position = new Vector3(1f, 0.8f, 15f);
         reference.position = new Vector3(9f, 9f, 9f);
+        reference.rotation = Quaternion.Euler(0f, 90f, 0f);
         Program.Do("reset");
         Assert.Equal(new Vector3(2f, 0.11f, -4f), reference.position);
     }

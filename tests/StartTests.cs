@@ -77,6 +77,20 @@ public class StartTests : GameTest
     }
 
     [Fact]
+    public void J32_AFailedLinkWhileTheComparerIsOpenKeepsItOpen()
+    {
+        ConflictWithCloudProgress();
+        Program.Do("click FacebookLogin");
+        Engine.Run(0.2f);
+        Assert.True(SceneFile.Named("ConflictWarning").activeSelf);
+        Program.Do("click ContinueCompare");
+        Program.Do("click SelectCloud");
+        Program.Do("click ApplyChanges");
+        Engine.Run(0.3f);
+        Assert.Equal("900", Find<Text>("CoinsText").text);
+    }
+
+    [Fact]
     public void J32_ChoosingLocalUploadsItAndTakesTheFacebookAccount()
     {
         ConflictWithCloudProgress();

@@ -264,6 +264,8 @@ namespace UnityEngine
         public static float realtimeSinceStartup { get { return time; } }
     }
 
+    public enum Space { World, Self }
+
     public enum KeyCode { None, Backspace, Tab, Return, Escape, Space, Alpha0, Alpha1, Alpha2, Alpha3, A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z, UpArrow, DownArrow, RightArrow, LeftArrow, Mouse0 }
 
     public static class Input

@@ -197,6 +197,12 @@ namespace UnityEngine
             return StartCoroutine((IEnumerator)Engine.FindMethod(GetType(), methodName, 0).Invoke(this, null));
         }
 
+        public void StopCoroutine(Coroutine routine)
+        {
+            routine.done = true;
+            coroutines.Remove(routine);
+        }
+
         public void StopAllCoroutines()
         {
             foreach (Coroutine co in coroutines) co.done = true;
@@ -269,6 +275,7 @@ namespace UnityEngine
         }
 
         public void Translate(Vector3 translation) { position += rot * translation; }
+        public void Translate(Vector3 translation, Space relativeTo) { position += relativeTo == Space.World ? translation : rot * translation; }
 
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
     }

@@ -157,7 +157,7 @@ namespace UnityEngine
     }
 
     /// <summary>A real HTTP GET; the client honours the machine's proxy settings (HTTP_PROXY).</summary>
-    public class WWW : CustomYieldInstruction
+    public class WWW : CustomYieldInstruction, IDisposable
     {
         static readonly HttpClient client = new HttpClient();
         readonly Task<byte[]> request;
@@ -176,5 +176,7 @@ namespace UnityEngine
         public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
         /// <summary>As Unity does, bytes that are no image give an 8x8 question-mark texture.</summary>
         public Texture2D texture { get { return Texture.FromPng(url, bytes) ?? new Texture2D(8, 8) { name = "?" }; } }
+        /// <summary>The download holds nothing that outlives it here.</summary>
+        public void Dispose() { }
     }
 }
