@@ -15,12 +15,12 @@ public class AnimationPancartas : MonoBehaviour {
         offset = new Vector2();
         step = 1;
 
-        StartCoroutine(LALA());
+        StartCoroutine(AnimateOffset());
 
 
     }
 
-    IEnumerator LALA()
+    IEnumerator AnimateOffset()
     {
         // Applies the offset left by the previous pass before the new ramps start.
         mat.mainTextureOffset = offset;
@@ -58,6 +58,6 @@ public class AnimationPancartas : MonoBehaviour {
         }
 
         // This pass ends after starting the next one, so only one pass runs at a time.
-        StartCoroutine(LALA());
+        StartCoroutine(AnimateOffset());
     }
 }

@@ -505,22 +505,22 @@ public class AnimatorControler : MonoBehaviour {
         CheckStatus();
     }
 
-    public void CloseWindow(GameObject Shop)
+    public void CloseWindow(GameObject Window)
     {
         ChangeIconSize(20);
         // Swaps in the close clip. After 0.4 s the opening clip is restored as the default. The
         // wait has to cover the close clip's length, or the window disappears mid-animation.
-        Shop.GetComponent<Animation>().clip = Shop.GetComponent<Animation>().GetClip("LevelWindowClose");
-        Shop.GetComponent<Animation>().Play();
+        Window.GetComponent<Animation>().clip = Window.GetComponent<Animation>().GetClip("LevelWindowClose");
+        Window.GetComponent<Animation>().Play();
 
-        StartCoroutine(WaitForShopToClose(Shop));
+        StartCoroutine(WaitForWindowToClose(Window));
     }
 
-    IEnumerator WaitForShopToClose(GameObject Shop)
+    IEnumerator WaitForWindowToClose(GameObject Window)
     {
         yield return new WaitForSeconds(0.4f);
-        Shop.GetComponent<Animation>().clip = Shop.GetComponent<Animation>().GetClip("LevelWindowAnim");
-        Shop.SetActive(false);
+        Window.GetComponent<Animation>().clip = Window.GetComponent<Animation>().GetClip("LevelWindowAnim");
+        Window.SetActive(false);
         CheckStatus();
     }
 
@@ -534,25 +534,25 @@ public class AnimatorControler : MonoBehaviour {
         });
     }
 
-    public void CloseRuleta(GameObject Shop)
+    public void CloseRuleta(GameObject Window)
     {
         ChangeIconSize(20);
-        Shop.GetComponent<Animation>().clip = Shop.GetComponent<Animation>().GetClip("LevelWindowClose");
-        Shop.GetComponent<Animation>().Play();
+        Window.GetComponent<Animation>().clip = Window.GetComponent<Animation>().GetClip("LevelWindowClose");
+        Window.GetComponent<Animation>().Play();
 
-        StartCoroutine(WaitForRuletaClose(Shop));
+        StartCoroutine(WaitForRuletaClose(Window));
     }
 
-    IEnumerator WaitForRuletaClose(GameObject Shop)
+    IEnumerator WaitForRuletaClose(GameObject Window)
     {
         yield return new WaitForSeconds(0.4f);
-        Shop.GetComponent<Animation>().clip = Shop.GetComponent<Animation>().GetClip("RuletaSwitch");
+        Window.GetComponent<Animation>().clip = Window.GetComponent<Animation>().GetClip("RuletaSwitch");
         // Closing the wheel also pushes and saves user data, then sets the CanvasGroup alpha back
         // to 1 for the next opening.
         PlayerDataUpdater.UpdateUserData();
         DataSaveManager.SaveData();
-        Shop.SetActive(false);
-        Shop.GetComponent<CanvasGroup>().alpha = 1;
+        Window.SetActive(false);
+        Window.GetComponent<CanvasGroup>().alpha = 1;
         CheckStatus();
     }
 

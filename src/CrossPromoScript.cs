@@ -8,8 +8,8 @@ public class CrossPromoScript : MonoBehaviour
     public RawImage img;
     private static bool salio = false;
     private string texts = string.Empty;
-    private string url = "http://promo-host.example/crosspromotion/googlePlayLink.txt";
-    private string url1 = "http://promo-host.example/crosspromotion/portrait/CrossPromo.png";
+    private string linkUrl = "http://promo-host.example/crosspromotion/googlePlayLink.txt";
+    private string imageUrl = "http://promo-host.example/crosspromotion/portrait/CrossPromo.png";
 
     private void Start()
     {
@@ -31,7 +31,7 @@ public class CrossPromoScript : MonoBehaviour
     IEnumerator LoadImage()
     {
         yield return 0;
-        WWW imgLink = new WWW(url1);
+        WWW imgLink = new WWW(imageUrl);
 
         yield return imgLink;
 
@@ -50,7 +50,7 @@ public class CrossPromoScript : MonoBehaviour
     IEnumerator LoadText()
     {
         yield return 0;
-        WWW textLink = new WWW(url);
+        WWW textLink = new WWW(linkUrl);
 
         yield return textLink;
 

@@ -8,11 +8,11 @@ using UnityEngine;
 /// </summary>
 public class PlayFabFriends
 {
-    const float poolInterval = 5f;
+    const float pollInterval = 5f;
 
     List<PlayFabFacebookFriend> friendList;
-    bool _poolOn;
-    float lastPool = -poolInterval;
+    bool _pollOn;
+    float lastPoll = -pollInterval;
 
     public PlayFabFriends()
     {
@@ -22,24 +22,24 @@ public class PlayFabFriends
     /// <summary>
     /// Switched on while logged in, it asks for the friends list, so Home's new rows get it.
     /// </summary>
-    public void SetPoolState(bool state)
+    public void SetPollState(bool state)
     {
-        _poolOn = state;
+        _pollOn = state;
         if (state && PlayFabHandler.Instance.IsUserLogged())
         {
             PlayFabHandler.Instance.GetFriends();
         }
     }
 
-    public bool CanPoolFriendGames()
+    public bool CanPollFriendGames()
     {
-        return _poolOn && friendList != null && friendList.Count > 0 && !PlayFabHandler.Instance.IsBusy()
-            && Time.time - lastPool >= poolInterval;
+        return _pollOn && friendList != null && friendList.Count > 0 && !PlayFabHandler.Instance.IsBusy()
+            && Time.time - lastPoll >= pollInterval;
     }
 
-    public void PoolFriendGames()
+    public void PollFriendGames()
     {
-        lastPool = Time.time;
+        lastPoll = Time.time;
         PlayFabHandler.Instance.GetFriendsGames();
 
         string[] ids = new string[friendList.Count];

@@ -68,7 +68,7 @@ public class PlayFabHandler : MonoBehaviour
             instance = this;
             DontDestroyOnLoad(gameObject);
             friends = new PlayFabFriends();
-            friends.SetPoolState(false);
+            friends.SetPollState(false);
             CurrentRequest = PLAYFABREQUEST.NONE;
 
             SetManagerCallbacks();
@@ -837,9 +837,9 @@ public class PlayFabHandler : MonoBehaviour
                 // The cloud script result is expected to be a JSON object holding a "Message"
                 // object that holds "LobbyId"; any other shape makes these casts throw.
                 PlayFab.Json.JsonObject jsonResult = (PlayFab.Json.JsonObject)result.FunctionResult;
-                object temp;
-                jsonResult.TryGetValue("Message", out temp);
-                jsonResult = (PlayFab.Json.JsonObject)temp;
+                object message;
+                jsonResult.TryGetValue("Message", out message);
+                jsonResult = (PlayFab.Json.JsonObject)message;
                 jsonResult.TryGetValue("LobbyId", out response);
             }
 
@@ -922,12 +922,12 @@ public class PlayFabHandler : MonoBehaviour
                 {
                     if (result.Friends[i].Profile.LinkedAccounts[k].Platform == LoginIdentityProvider.Facebook)
                     {
-                        PlayFabFacebookFriend temp = new PlayFabFacebookFriend(result.Friends[i].FriendPlayFabId, result.Friends[i].Profile.LinkedAccounts[k].PlatformUserId, result.Friends[i].Profile.DisplayName);
-                        temp.SetState(onGame);
+                        PlayFabFacebookFriend friend = new PlayFabFacebookFriend(result.Friends[i].FriendPlayFabId, result.Friends[i].Profile.LinkedAccounts[k].PlatformUserId, result.Friends[i].Profile.DisplayName);
+                        friend.SetState(onGame);
                         // The cast assumes LastLogin is present because the request asks for
                         // ShowLastLogin; a null value would throw here.
-                        temp.SetLogin((DateTime)result.Friends[i].Profile.LastLogin);
-                        l.Add(temp);
+                        friend.SetLogin((DateTime)result.Friends[i].Profile.LastLogin);
+                        l.Add(friend);
                     }
                 }
             }
@@ -1073,7 +1073,7 @@ public class PlayFabHandler : MonoBehaviour
         if(scene.name != "Home")
         {
             // Friend-game polling runs only in the Home scene; elsewhere it is switched off.
-            friends.SetPoolState(false);
+            friends.SetPollState(false);
         }
         else
         {
@@ -1085,7 +1085,7 @@ public class PlayFabHandler : MonoBehaviour
             if(friends != null)
             {
                 friends.ResetFriendGames();
-                friends.SetPoolState(true);
+                friends.SetPollState(true);
             }
         }
     }
@@ -1179,13 +1179,13 @@ public class PlayFabHandler : MonoBehaviour
             // Only the first match is used; an empty Data list would throw.
             string playFabId = result.Data[0].PlayFabId;
 
-            List<string> permisionType = new List<string>();
-            permisionType.Add("Data");
-            permisionType.Add("Gear");
-            permisionType.Add("Levels");
-            permisionType.Add("Energy");
+            List<string> keys = new List<string>();
+            keys.Add("Data");
+            keys.Add("Gear");
+            keys.Add("Levels");
+            keys.Add("Energy");
 
-            PlayFabManager.GetPublicPlayerData(permisionType, playFabId);
+            PlayFabManager.GetPublicPlayerData(keys, playFabId);
 
         }
 
@@ -1212,9 +1212,9 @@ public class PlayFabHandler : MonoBehaviour
     {
         // Runs every frame; both friends and matchmaker are created in Awake and must not be null
         // here.
-        if (friends.CanPoolFriendGames())
+        if (friends.CanPollFriendGames())
         {
-            friends.PoolFriendGames();
+            friends.PollFriendGames();
         }
 
 

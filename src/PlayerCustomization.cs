@@ -660,18 +660,18 @@ public class PlayerCustomization : MonoBehaviour {
 		{
 			MultiplayerParams.Instance.ModifyUserCoins(-totalPrice);
 
-			Gear schoolsToEquip;
+			Gear uniformToEquip;
 			if (selectedGear != currentGear)
 			{
-				gearManager.GetUniform(selectedGear, out schoolsToEquip);
+				gearManager.GetUniform(selectedGear, out uniformToEquip);
 				// Ownership is recorded three ways: a PlayerPrefs flag keyed by index, the Gear
 				// object and DataSaveManager.
 				PlayerPrefs.SetInt("UnlockedUniform" + selectedGear, 1);
-				schoolsToEquip.SetOwned();
+				uniformToEquip.SetOwned();
 				DataSaveManager.UnlockUniform(selectedGear);
 			}
 			else
-				schoolsToEquip = null;
+				uniformToEquip = null;
 
 			Gear bootsToEquip;
 			if (selectedBoots != currentBoots)
@@ -697,7 +697,7 @@ public class PlayerCustomization : MonoBehaviour {
 
 			DataSaveManager.SaveData();
 
-			playerEquipment.EquipNewGear(schoolsToEquip, bootsToEquip, ballToEquip);
+			playerEquipment.EquipNewGear(uniformToEquip, bootsToEquip, ballToEquip);
 
 			//Animación de compra
 			customAnimator.SetTrigger("Compra");

@@ -31,62 +31,62 @@ public class PlayerEquipment : MonoBehaviour {
 	{
 
 		playerGear = new List<Gear>();
-		int schools = 0, boots = 0, ball = 0, skin = 0;
+		int uniform = 0, boots = 0, ball = 0, skin = 0;
 		if (PlayerPrefs.HasKey("CurrentSkin"))
 			skin = PlayerPrefs.GetInt("CurrentSkin");
 		if (PlayerPrefs.HasKey("CurrentUniform"))
-			schools = PlayerPrefs.GetInt("CurrentUniform");
+			uniform = PlayerPrefs.GetInt("CurrentUniform");
 		if (PlayerPrefs.HasKey("CurrentBoots"))
 			boots = PlayerPrefs.GetInt("CurrentBoots");
 		if (PlayerPrefs.HasKey("CurrentBall"))
 			ball = PlayerPrefs.GetInt("CurrentBall");
 
-		Gear gear;
+		Gear uniformGear;
 
 
 
-		gearManager.GetUniform(schools, out gear);
-		Gear gear2;
-		gearManager.GetBoots(boots, out gear2);
-		Gear gear3;
-		gearManager.GetBall(ball, out gear3);
-		if (gear == null)
+		gearManager.GetUniform(uniform, out uniformGear);
+		Gear bootsGear;
+		gearManager.GetBoots(boots, out bootsGear);
+		Gear ballGear;
+		gearManager.GetBall(ball, out ballGear);
+		if (uniformGear == null)
 		{
 
-			gearManager.GetUniform(0, out gear);
-			PlayerPrefs.SetInt("CurrentUniform", gear.GetID());
+			gearManager.GetUniform(0, out uniformGear);
+			PlayerPrefs.SetInt("CurrentUniform", uniformGear.GetID());
 		}
-		else if (!gear.IsOwned())
+		else if (!uniformGear.IsOwned())
 		{
-			gearManager.GetUniform(0, out gear);
-			PlayerPrefs.SetInt("CurrentUniform", gear.GetID());
+			gearManager.GetUniform(0, out uniformGear);
+			PlayerPrefs.SetInt("CurrentUniform", uniformGear.GetID());
 		}
 
-		if (gear2 == null)
+		if (bootsGear == null)
 		{
-			gearManager.GetBoots(0, out gear2);
-			PlayerPrefs.SetInt("CurrentBoots", gear2.GetID());
+			gearManager.GetBoots(0, out bootsGear);
+			PlayerPrefs.SetInt("CurrentBoots", bootsGear.GetID());
 		}
-		else if (!gear2.IsOwned())
+		else if (!bootsGear.IsOwned())
 		{
-			gearManager.GetBoots(0, out gear2);
-			PlayerPrefs.SetInt("CurrentBoots", gear2.GetID());
-		}
-
-		if (gear3 == null)
-		{
-			gearManager.GetBall(0, out gear3);
-			PlayerPrefs.SetInt("CurrentBall", gear3.GetID());
-		}
-		else if (!gear3.IsOwned())
-		{
-			gearManager.GetBall(0, out gear3);
-			PlayerPrefs.SetInt("CurrentBall", gear3.GetID());
+			gearManager.GetBoots(0, out bootsGear);
+			PlayerPrefs.SetInt("CurrentBoots", bootsGear.GetID());
 		}
 
-		playerGear.Add(gear);
-		playerGear.Add(gear2);
-		playerGear.Add(gear3);
+		if (ballGear == null)
+		{
+			gearManager.GetBall(0, out ballGear);
+			PlayerPrefs.SetInt("CurrentBall", ballGear.GetID());
+		}
+		else if (!ballGear.IsOwned())
+		{
+			gearManager.GetBall(0, out ballGear);
+			PlayerPrefs.SetInt("CurrentBall", ballGear.GetID());
+		}
+
+		playerGear.Add(uniformGear);
+		playerGear.Add(bootsGear);
+		playerGear.Add(ballGear);
 
 		PlayerPrefs.Save();
 

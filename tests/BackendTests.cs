@@ -150,7 +150,7 @@ public class BackendTests : GameTest
         Engine.Run(0.2f);
         Assert.Null(FacebookOwner("fb-ana"));
         Assert.Equal(id, Backend.LoginDevice("device-1"));
-        Assert.False(PlayFabHandler.Instance.friends.CanPoolFriendGames());
+        Assert.False(PlayFabHandler.Instance.friends.CanPollFriendGames());
     }
 
     [Fact]
