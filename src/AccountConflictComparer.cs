@@ -164,10 +164,10 @@ public class AccountConflictComparer : MonoBehaviour
             UserData playfabData = new UserData(data);
             playfabData.name = FacebookManager.Instance.GetFBName();
             MultiplayerParams.Instance.SetUser(playfabData);
-            DataSaveManager.lives = (ProtectedInt)energy.energy.energy; 
+            DataSaveManager.lives = energy.energy.energy; 
             DataSaveManager.maxLives = energy.energy.maxEnergy;
             DataSaveManager.energy = energy.energy.ToEnergyManager();
-            DataSaveManager.AdsOff = (data.adsOff == 0) ? false : true;
+            DataSaveManager.AdsOff = data.adsOff != 0;
             // Lists are copied so later local edits do not change the fetched cloud objects.
             DataSaveManager.BestPerLevel = new List<int>(levels.BestPerLevel);
             // Gear is indexed by category value, so unlockedGear must hold an entry for each

@@ -46,7 +46,6 @@ public class FollowPath : MonoBehaviour
 
     internal void RetrieveLocalPath(out List<Vector3> path)
     {
-        path = new List<Vector3>();
         // Returns the live recording list itself. StartRecording and CalculatePath clear that same
         // list.
         path = points;
@@ -276,7 +275,7 @@ public class FollowPath : MonoBehaviour
 
         // Time per segment, for example 2 s / 8 points = 0.25 s. There are 7 segments, so playback
         // lasts 1.75 s.
-        maxLerpTime = 1f * animationDuration / positions.Length;
+        maxLerpTime = animationDuration / positions.Length;
         // Cleared so ReceivePathPoint can gather the next path.
         points.Clear();
     }

@@ -119,7 +119,7 @@ public class PlayFabFacebookFriend
         if (data.ContainsKey("State"))
         {            
             // Online only when the State value is exactly "True". A missing key counts as offline.
-            isOnline = data["State"] == "True" ? true: false;
+            isOnline = data["State"] == "True";
         }
         else
         {
@@ -154,7 +154,7 @@ public class PlayFabFacebookFriend
     /// <summary>
     /// ui must be set before the download finishes, since ui.SetPic is called without a null check.
     /// </summary>
-    internal System.Collections.IEnumerator DownloadPicture()
+    internal IEnumerator DownloadPicture()
     {
         WWW www = new WWW(pictureURL);
         yield return www;

@@ -72,8 +72,6 @@ public class PlayFabHandler : MonoBehaviour
             CurrentRequest = PLAYFABREQUEST.NONE;
 
             SetManagerCallbacks();
-            // Repeats the assignment made above.
-            instance = this;
             matchmaker = new PlayFabMatchmaker();
             PlayFabManager.Init(titleId);
             current_state = PLAYFABSTATE.LOGGED_OUT;

@@ -298,9 +298,9 @@ public class PlayerCustomization : MonoBehaviour {
 	{
 		float startTime = Time.time;
 
-		float targetPower = currentPower = (float)playerEquipment.GetCurrentPower() / 100f;
-		float targetEffect = currentEffect = (float)playerEquipment.GetCurrentEffect() / 100f;
-		float targetAccuracy = currentAcc = (float)playerEquipment.GetCurrentAccuracy() / 100f;
+		float targetPower = currentPower = playerEquipment.GetCurrentPower() / 100f;
+		float targetEffect = currentEffect = playerEquipment.GetCurrentEffect() / 100f;
+		float targetAccuracy = currentAcc = playerEquipment.GetCurrentAccuracy() / 100f;
 
 		while (Time.time - startTime < animDuration)
 		{
@@ -338,9 +338,9 @@ public class PlayerCustomization : MonoBehaviour {
 	{
 		float startTime = Time.time;
 
-		float targetPower = 1f * GetSelectedPower() / 100f;
-		float targetEffect = 1f * GetSelectedEffect() / 100f;
-		float targetAccuracy = 1f * GetSelectedAccuracy() / 100f;
+		float targetPower = GetSelectedPower() / 100f;
+		float targetEffect = GetSelectedEffect() / 100f;
+		float targetAccuracy = GetSelectedAccuracy() / 100f;
 		float basePower = addPowerFill.fillAmount;
 		float baseEffect = addEffectFill.fillAmount;
 		float baseAcc = addAccFill.fillAmount;

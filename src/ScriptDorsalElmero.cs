@@ -43,25 +43,21 @@ public class ScriptDorsalElmero : MonoBehaviour {
 
     public Vector2 DorsalSoloDer()
     {
-        Vector2 dor = new Vector2(-3.68f, -3.91f);
-        return dor;
+        return new Vector2(-3.68f, -3.91f);
     }
 
     public Vector2 DorsalSoloIzq()
     {
-        Vector2 dor = new Vector2(-0.29f,-0.65f);
-        return dor;
+        return new Vector2(-0.29f,-0.65f);
     }
 
     public Vector2 DorsalDerecho()
     {
-        Vector2 dor = new Vector2(-3.93f, -3.51f);
-        return dor;
+        return new Vector2(-3.93f, -3.51f);
     }
 
     public Vector2 DorsalIzquierdo()
     {
-        Vector2 dor = new Vector2(-3.35f, -3.81f);
-        return dor;
+        return new Vector2(-3.35f, -3.81f);
     }
 }
