@@ -64,7 +64,7 @@ public class CoinMovingScript : MonoBehaviour {
             transform.position = Vector3.MoveTowards(transform.position, Target.position, speed);
             if (Vector3.Distance(transform.position, Target.position) < startDist * 0.1f)
             {
-                sfx.PlaySound(2);
+                sfx.PlaySound((int)SFX.SFXHOMESOUND.COINS);
                 // Loops back to the start with a sound each lap unless cantReset is set. Reversed
                 // runs from Target toward StartObject.
                 transform.position = startPos;
@@ -81,7 +81,7 @@ public class CoinMovingScript : MonoBehaviour {
             if(Vector3.Distance(transform.position, StartObject.position) < startDist * 0.1f)
             {
                 transform.position = startPos;
-                sfx.PlaySound(2);
+                sfx.PlaySound((int)SFX.SFXHOMESOUND.COINS);
 
                 if (cantReset)
                 {

@@ -21,17 +21,17 @@ public class PlayFabGear {
     /// </summary>
     public void SetUniforms(ref List<int> uniformsUnlocked)
     {
-        unlockedGear[0].unlockedGear = new List<int>(uniformsUnlocked);
+        unlockedGear[(int)Gear.TYPE.UNIFORM].unlockedGear = new List<int>(uniformsUnlocked);
     }
 
     public void SetBoots(ref List<int> bootsUnlocked)
     {
-        unlockedGear[1].unlockedGear = new List<int>(bootsUnlocked);
+        unlockedGear[(int)Gear.TYPE.BOOTS].unlockedGear = new List<int>(bootsUnlocked);
     }
 
     public void SetBalls(ref List<int> ballsUnlocked)
     {
-        unlockedGear[2].unlockedGear = new List<int>(ballsUnlocked);
+        unlockedGear[(int)Gear.TYPE.BALL].unlockedGear = new List<int>(ballsUnlocked);
     }
 
     public string ToJson()
@@ -41,7 +41,7 @@ public class PlayFabGear {
 
     public int GetTotalGearUnlocked()
     {
-        return unlockedGear[0].unlockedGear.Count + unlockedGear[1].unlockedGear.Count + unlockedGear[2].unlockedGear.Count;
+        return unlockedGear[(int)Gear.TYPE.UNIFORM].unlockedGear.Count + unlockedGear[(int)Gear.TYPE.BOOTS].unlockedGear.Count + unlockedGear[(int)Gear.TYPE.BALL].unlockedGear.Count;
     }
     /// <summary>
     /// Returns a new object and leaves this instance unchanged.
