@@ -8,7 +8,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J12 to J21 through PlayFabHandler as the game joins it, on the backend, Facebook and Photon stand-ins.</summary>
+/// <summary>Login, statistics, cloud saves, Facebook and matchmaking through PlayFabHandler as the game joins it, on the backend, Facebook and Photon stand-ins.</summary>
 public class BackendTests : GameTest
 {
     static object RankedGame(string rank)
@@ -41,7 +41,7 @@ public class BackendTests : GameTest
     }
 
     [Fact]
-    public void J12_DeviceLoginGetsPhotonAuthAndIgnoresASecondLogin()
+    public void DeviceLoginGetsPhotonAuthAndIgnoresASecondLogin()
     {
         List<string> logins = new List<string>();
         PlayFabHandler.onLoginEvent += (id, ok) => logins.Add(id + ok);
@@ -73,7 +73,7 @@ public class BackendTests : GameTest
     }
 
     [Fact]
-    public void J13_TestingScreen()
+    public void TestingScreen()
     {
         StartGame();
         Text message = Find<Text>("PlayFabMessage");
@@ -96,7 +96,7 @@ public class BackendTests : GameTest
     }
 
     [Fact]
-    public void J14_TitleDataReachesItsListeners()
+    public void TitleDataReachesItsListeners()
     {
         Backend.SetTitleData("News", "Cup final tonight");
         Dictionary<string, string> data = null;
@@ -108,7 +108,7 @@ public class BackendTests : GameTest
     }
 
     [Fact]
-    public void J15_CloudSaveWritesPublicDataAndOnlyPublicRecordsComeBack()
+    public void CloudSaveWritesPublicDataAndOnlyPublicRecordsComeBack()
     {
         StartGame();
         MultiplayerParams.Instance.ModifyUserCoins(300);
@@ -124,7 +124,7 @@ public class BackendTests : GameTest
     }
 
     [Fact]
-    public void J15_LoggedOutUserDataStaysInTheLocalSave()
+    public void LoggedOutUserDataStaysInTheLocalSave()
     {
         Application.internetReachability = NetworkReachability.NotReachable;
         StartGame();
@@ -134,7 +134,7 @@ public class BackendTests : GameTest
     }
 
     [Fact]
-    public void J16_FacebookLinksWhileLoggedInAndLogoutLinksTheDeviceBack()
+    public void FacebookLinksWhileLoggedInAndLogoutLinksTheDeviceBack()
     {
         FB.User = "fb-ana:Ana:fb-ben";
         StartGame();
@@ -154,7 +154,7 @@ public class BackendTests : GameTest
     }
 
     [Fact]
-    public void J16_FacebookLoginWhileLoggedOutLogsInThroughFacebook()
+    public void FacebookLoginWhileLoggedOutLogsInThroughFacebook()
     {
         string owner = Backend.LoginDevice("old-phone");
         Backend.LinkFacebook(owner, "fb-ana");
@@ -178,7 +178,7 @@ public class BackendTests : GameTest
     }
 
     [Fact]
-    public void J17_DeleteUserRemovesTheAccount()
+    public void DeleteUserRemovesTheAccount()
     {
         StartGame();
         string id = PlayFabHandler.Instance.GetUserId();
@@ -188,7 +188,7 @@ public class BackendTests : GameTest
     }
 
     [Fact]
-    public void J18_RankedSearchWithNoGameRegistersConnectsAndHostsTheRoomOfTheStoredRank()
+    public void RankedSearchWithNoGameRegistersConnectsAndHostsTheRoomOfTheStoredRank()
     {
         Backend.SetUserData(Backend.LoginDevice("device-1"), "ELO", "2600");
         StartGame();
@@ -202,7 +202,7 @@ public class BackendTests : GameTest
     }
 
     [Fact]
-    public void J18_RankedSearchJoinsTheOpenGameAndTheMatchLoads()
+    public void RankedSearchJoinsTheOpenGameAndTheMatchLoads()
     {
         string lobby = OtherHostsRankedGame("device-2", "BRONZE");
         StartGame();
@@ -286,7 +286,7 @@ public class BackendTests : GameTest
     }
 
     [Fact]
-    public void J19_HeartbeatWhileMasterAndTheLobbyClosesAndGoesWithTheHost()
+    public void HeartbeatWhileMasterAndTheLobbyClosesAndGoesWithTheHost()
     {
         StartGame();
         SearchRanked();
@@ -323,7 +323,7 @@ public class BackendTests : GameTest
     }
 
     [Fact]
-    public void J20_J21_FriendsAreListedAndAChallengeIsShownAndJoined()
+    public void FriendsAreListedAndAChallengeIsShownAndJoined()
     {
         string ben = StartWithFriendBen();
         Engine.Run(0.1f);

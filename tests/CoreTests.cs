@@ -3,11 +3,11 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J9 to J11 and the local save: the game's own core.</summary>
+/// <summary>Cloud snapshots, rewards, cups and the local save: the game's own core.</summary>
 public class CoreTests : GameTest
 {
     [Fact]
-    public void J9_CloudSnapshotsAreBuiltFromTheLocalSaveAndReadBack()
+    public void CloudSnapshotsAreBuiltFromTheLocalSaveAndReadBack()
     {
         StartGame();
         DataSaveManager.UnlockUniform(2);
@@ -31,7 +31,7 @@ public class CoreTests : GameTest
     }
 
     [Fact]
-    public void J10_RewardTokensBurstFlyAndPayCoins()
+    public void RewardTokensBurstFlyAndPayCoins()
     {
         StartGame();
         SceneFile.Named("RewardWindow").SetActive(true);
@@ -43,7 +43,7 @@ public class CoreTests : GameTest
     }
 
     [Fact]
-    public void J10_LifeTokensAddLivesAndSaveThem()
+    public void LifeTokensAddLivesAndSaveThem()
     {
         StartGame();
         foreach (CoinRewIngame token in SceneFile.Named("MatchReward").GetComponentsInChildren<CoinRewIngame>(true))
@@ -62,7 +62,7 @@ public class CoreTests : GameTest
     }
 
     [Fact]
-    public void J11_CupOfTheSelectedMode()
+    public void CupOfTheSelectedMode()
     {
         Load(Scenes.First);
         MultiplayerParams.Instance.onlineMode = 2;

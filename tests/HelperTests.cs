@@ -2,11 +2,11 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J1 to J7: the engine-only helpers of the Home scene.</summary>
+/// <summary>The engine-only helpers of the Home scene.</summary>
 public class HelperTests : GameTest
 {
     [Fact]
-    public void J1_SmoothCurveRunsFromFirstToLastPoint()
+    public void SmoothCurveRunsFromFirstToLastPoint()
     {
         Vector3[] curve = Curver.MakeSmoothCurve(new[] { new Vector3(0, 0, 0), new Vector3(1, 2, 0), new Vector3(2, 0, 0) }, 2);
         Assert.Equal(6, curve.Length);
@@ -16,7 +16,7 @@ public class HelperTests : GameTest
     }
 
     [Fact]
-    public void J2_HeldZoomableButtonGrowsAndShrinksOnRelease()
+    public void HeldZoomableButtonGrowsAndShrinksOnRelease()
     {
         StartGame();
         GameObject button = SceneFile.Named("CustomizeButton");
@@ -27,7 +27,7 @@ public class HelperTests : GameTest
     }
 
     [Fact]
-    public void J3_PagesSpanOneCanvasWidthEachAndLayoutComesBack()
+    public void PagesSpanOneCanvasWidthEachAndLayoutComesBack()
     {
         StartGame();
         RectTransform pages = Find<RectTransform>("Pages");
@@ -38,7 +38,7 @@ public class HelperTests : GameTest
     }
 
     [Fact]
-    public void J4_NewChildBecomesFirst()
+    public void NewChildBecomesFirst()
     {
         StartGame();
         SceneFile.Make("Goal", SceneFile.Named("News"));
@@ -53,7 +53,7 @@ public class HelperTests : GameTest
     }
 
     [Fact]
-    public void J5_SoundsAndFlyingCoin()
+    public void SoundsAndFlyingCoin()
     {
         StartGame();
         SFX sfx = Find<SFX>("SFX");
@@ -70,7 +70,7 @@ public class HelperTests : GameTest
     }
 
     [Fact]
-    public void J6_NotificationShowsText()
+    public void NotificationShowsText()
     {
         StartGame();
         Notification.Instance.ShowNotification("Goal!");
@@ -80,7 +80,7 @@ public class HelperTests : GameTest
     }
 
     [Fact]
-    public void J7_ShirtGetsDigitTextures()
+    public void ShirtGetsDigitTextures()
     {
         StartGame();
         Material shirt = Find<Renderer>("futbolista").materials[1];

@@ -14,7 +14,7 @@ using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J22 to J26: the home screens, and the rules they rest on.</summary>
+/// <summary>The home screens, and the rules they rest on.</summary>
 public class HomeScreensTests : GameTest
 {
     static int promoPort;
@@ -72,7 +72,7 @@ public class HomeScreensTests : GameTest
     }
 
     [Fact]
-    public void J22_CustomizationPreviewsGearBuysItAndLeavingResetsThePreview()
+    public void CustomizationPreviewsGearBuysItAndLeavingResetsThePreview()
     {
         StartSpunDay();
         MultiplayerParams.Instance.ModifyUserCoins(600);
@@ -144,7 +144,7 @@ public class HomeScreensTests : GameTest
     }
 
     [Fact]
-    public void J23_NewDayWheelSpinsStopsAndPaysTheFreeCollectOnly()
+    public void NewDayWheelSpinsStopsAndPaysTheFreeCollectOnly()
     {
         StartGame();
         Engine.Run(0.5f);
@@ -194,7 +194,7 @@ public class HomeScreensTests : GameTest
     }
 
     [Fact]
-    public void J24_MenuSwitchesModesOpensTheShopAsksBeforeExitAndGivesALifeForAVideo()
+    public void MenuSwitchesModesOpensTheShopAsksBeforeExitAndGivesALifeForAVideo()
     {
         StartSpunDay();
         Click("GameModeButton");
@@ -300,7 +300,7 @@ public class HomeScreensTests : GameTest
     }
 
     [Fact]
-    public void J25_VideosPayCoinsAndALifeInterstitialsNeedAdsOnAndTheOfferShowsItsPrice()
+    public void VideosPayCoinsAndALifeInterstitialsNeedAdsOnAndTheOfferShowsItsPrice()
     {
         StartSpunDay();
         Click("ShopIcon");
@@ -344,7 +344,7 @@ public class HomeScreensTests : GameTest
     }
 
     [Fact]
-    public void J26_CrossPromotionShowsThePromoAndPlayOpensItsLink()
+    public void CrossPromotionShowsThePromoAndPlayOpensItsLink()
     {
         using (new PromoServer(promoPort))
         {

@@ -7,7 +7,7 @@ using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J8 and J27 to J30: the online match's billboard, shot recording, replay, posts and camera reference.</summary>
+/// <summary>The online match's billboard, shot recording, replay, posts and camera reference.</summary>
 public class MatchTests : GameTest
 {
     public MatchTests()
@@ -25,7 +25,7 @@ public class MatchTests : GameTest
     }
 
     [Fact]
-    public void J8_BillboardOffsetRampsXThenYAndStepsUp()
+    public void BillboardOffsetRampsXThenYAndStepsUp()
     {
         Material mat = Find<MeshRenderer>("Billboard").material;
         Engine.Run(0.5f);
@@ -40,7 +40,7 @@ public class MatchTests : GameTest
     }
 
     [Fact]
-    public void J27_ShotIsSampledEveryStepAndSentToTheOpponent()
+    public void ShotIsSampledEveryStepAndSentToTheOpponent()
     {
         Program.Do("shoot CornerLeft goal");
         Engine.Run(0.5f);
@@ -59,7 +59,7 @@ public class MatchTests : GameTest
     }
 
     [Fact]
-    public void J28_OpponentShotReplaysOnTheReplayBallThenEnds()
+    public void OpponentShotReplaysOnTheReplayBallThenEnds()
     {
         Program.Do("opponent Left");
         Engine.Run(0.4f);
@@ -86,7 +86,7 @@ public class MatchTests : GameTest
     }
 
     [Fact]
-    public void J28_SavedShotEndsInTheKeepersHand()
+    public void SavedShotEndsInTheKeepersHand()
     {
         Program.Do("opponent CornerRight save");
         Engine.Run(2f);
@@ -95,7 +95,7 @@ public class MatchTests : GameTest
     }
 
     [Fact]
-    public void J29_BallOnThePostIsNoGoalHitsThePoleAndSounds()
+    public void BallOnThePostIsNoGoalHitsThePoleAndSounds()
     {
         Program.Do("shoot CornerRight goal");
         Engine.Run(0.5f);
@@ -110,7 +110,7 @@ public class MatchTests : GameTest
     }
 
     [Fact]
-    public void J30_ReferenceReturnsToTheCameraOffsetAtBallHeight()
+    public void ReferenceReturnsToTheCameraOffsetAtBallHeight()
     {
         Transform reference = Find<Transform>("CameraRef");
         Find<Transform>("Main Camera").position = new Vector3(2f, 3f, -6f);

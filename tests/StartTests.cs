@@ -7,11 +7,11 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J31 and J32: the start and the account conflict.</summary>
+/// <summary>The start and the account conflict.</summary>
 public class StartTests : GameTest
 {
     [Fact]
-    public void J31_StartReadsTheSaveLogsInAndLoadsHome()
+    public void StartReadsTheSaveLogsInAndLoadsHome()
     {
         PlayerPrefs.SetString("SaveData", "{\"uniformsUnlocked\":[0,3],\"bootsUnlocked\":[0],\"ballsUnlocked\":[0],\"BestPerLevel\":[0],\"lives\":4,\"maxLives\":5,\"energy\":{\"energy\":4,\"maxEnergy\":5}}");
         PlayerPrefs.SetString("LocalUser", "{\"name\":\"Ana\",\"level\":3,\"coin\":120}");
@@ -52,7 +52,7 @@ public class StartTests : GameTest
     }
 
     [Fact]
-    public void J32_ChoosingCloudOverwritesAndSavesTheLocalDataThenLinksAndLoadsHome()
+    public void ChoosingCloudOverwritesAndSavesTheLocalDataThenLinksAndLoadsHome()
     {
         ConflictWithCloudProgress();
         Program.Do("click ContinueCompare");
@@ -77,7 +77,7 @@ public class StartTests : GameTest
     }
 
     [Fact]
-    public void J32_AFailedLinkWhileTheComparerIsOpenKeepsItOpen()
+    public void AFailedLinkWhileTheComparerIsOpenKeepsItOpen()
     {
         ConflictWithCloudProgress();
         Program.Do("click FacebookLogin");
@@ -91,7 +91,7 @@ public class StartTests : GameTest
     }
 
     [Fact]
-    public void J32_ChoosingLocalUploadsItAndTakesTheFacebookAccount()
+    public void ChoosingLocalUploadsItAndTakesTheFacebookAccount()
     {
         ConflictWithCloudProgress();
         Program.Do("click ContinueCompare");
@@ -107,7 +107,7 @@ public class StartTests : GameTest
     }
 
     [Fact]
-    public void J32_WithoutCloudDataTheLinkIsForcedAtOnce()
+    public void WithoutCloudDataTheLinkIsForcedAtOnce()
     {
         ConflictWithCloudProgress(false);
         Engine.Run(0.3f);
